@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace PELLATRA.CustomControls
+{
+    public class FacebookLoginButton: Button
+    {
+        public FacebookLoginButton() : base()
+        {
+
+        }
+    }
+}
