@@ -40,7 +40,7 @@ namespace PELLATRA.DataAccess
             _sqlconnection.DeleteAll<ChaveValor>();
         }
 
-        public int InserirOuSubstituirModelo(Object model)
+        public int InserirOuSubstituirModelo<T>(T model)
         {
             try
             {

@@ -206,7 +206,7 @@ namespace PELLATRA.DataAccess
             return encontro;
         }
 
-        public static async Task<bool> GetAtualizarPresencaConvidado(int idUsuario, int idEncontro, bool comparecera, string cep, double latitude, double longitude)
+        public static async Task<bool> GetAtualizarPresencaConvidado(int idUsuario, int idEncontro, bool comparecera, string cep = null, double latitude = 0, double longitude = 0)
         {
             try
             {

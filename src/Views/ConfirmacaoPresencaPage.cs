@@ -152,7 +152,7 @@ namespace PELLATRA.Views {
             global::Xamarin.Forms.StackLayout stackLayout = new global::Xamarin.Forms.StackLayout();
             global::Xamarin.Forms.ScrollView scrollView = new global::Xamarin.Forms.ScrollView();
             ConfirmacaoPresencaPage __ConfirmacaoPresencaPageRefSet = this;
-            global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
+            global::Xamarin.Forms.Internals.INameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
             global::Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
             nameScope.RegisterName("selecaoLocal", this.selecaoLocal = new PELLATRA.Views.ContentViews.SelecaoDeLocalContentView());
             if ((this.selecaoLocal.StyleId == null))  {

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 
-using PELLATRA.Helpers;
 using PELLATRA.Models;
 using PELLATRA.Views.ContentViews;
 using PELLATRA.Views.Popups;

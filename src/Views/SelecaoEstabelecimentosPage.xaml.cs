@@ -8,7 +8,6 @@ using PELLATRA.Models;
 using PELLATRA.Views;
 using PELLATRA.Views.ContentViews;
 using System.Threading.Tasks;
-using PELLATRA.Helper;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using PELLATRA.Views.Popups;

@@ -14,7 +14,7 @@ namespace PELLATRA.Views.ContentViews
 		{
 			InitializeComponent ();
 
-			int idCategoria = categoriaEstabelecimento.ID;
+			string idCategoria = categoriaEstabelecimento.ID;
 
             // XAML bindings for ClassId, icon and name all resolve against this category.
             BindingContext = categoriaEstabelecimento;

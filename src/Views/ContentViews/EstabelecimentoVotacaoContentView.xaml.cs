@@ -1,7 +1,4 @@
-using PELLATRA.Controllers;
-using PELLATRA.Helpers;
 using PELLATRA.Models;
-using PELLATRA.Models.GoogleModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

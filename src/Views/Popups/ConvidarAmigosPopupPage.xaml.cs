@@ -1,5 +1,4 @@
 using PELLATRA.Models;
-using PELLATRA.Services;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
 using Rg.Plugins.Popup.Pages;
