@@ -14,8 +14,7 @@ namespace PELLATRA.Dependencias
     {
         public SQLiteConnection GetConnection()
         {
-            var pasta = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            Directory.CreateDirectory(pasta);
+            var pasta = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             return new SQLiteConnection(Path.Combine(pasta, "PELLATRA.db3"));
         }
     }
