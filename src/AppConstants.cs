@@ -11,6 +11,13 @@ namespace PELLATRA
 
         public const string HOST_API = "http://api.homologacao.example";
 
+        /// <summary>
+        /// Hosts read at run time from the environment, defaulting to the production ones.
+        /// </summary>
+        public static readonly string HOST_SERVIDOR = System.Environment.GetEnvironmentVariable("PELLATRA_API_HOST") ?? "https://api.encontros.example";
+        public static readonly string HOST_FACEBOOK = System.Environment.GetEnvironmentVariable("PELLATRA_FACEBOOK_HOST") ?? "https://graph.facebook.com";
+        public static readonly string HOST_GOOGLE_MAPS = System.Environment.GetEnvironmentVariable("PELLATRA_MAPS_HOST") ?? "https://maps.googleapis.com";
+
         public static readonly string APP_NAME = "NormeTia";
         /// <summary>
         /// Voting window length in minutes; 3 means a vote stays open for 180 seconds.

@@ -10,7 +10,7 @@ namespace PELLATRA.DataAccess
     {
         public async Task<FacebookProfile> GetFacebookProfileAsync(string accessToken)
         {
-            var requestUrl = "https://graph.facebook.com/v2.9/me/?fields=" +
+            var requestUrl = AppConstants.HOST_FACEBOOK + "/v2.9/me/?fields=" +
                 "name" +
                 ",picture.width(700).height(700)" +
                 ",email" +

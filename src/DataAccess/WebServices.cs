@@ -11,7 +11,7 @@ namespace PELLATRA.DataAccess
     public static class WebServices
     {
         #region| Servidor Homologacao
-        const string Servidor = "https://api.encontros.example";
+        static readonly string Servidor = AppConstants.HOST_SERVIDOR;
         #endregion
 
         public static async Task<bool?> VerificarEmailCadastrado(string email)

@@ -154,7 +154,7 @@ namespace PELLATRA.Views
 
                     // Input is URL-escaped so commas, accents and '&' in the typed text cannot
                     // split the query string; the key and the optional location bias follow it.
-                    string urlBusca = $@"https://maps.googleapis.com/maps/api/place/autocomplete/json?input={Uri.EscapeDataString(sb.ToString())}&language=pt&key={AppConstants.API_KEY_MAPS}{locationUsuario}";
+                    string urlBusca = $@"{AppConstants.HOST_GOOGLE_MAPS}/maps/api/place/autocomplete/json?input={Uri.EscapeDataString(sb.ToString())}&language=pt&key={AppConstants.API_KEY_MAPS}{locationUsuario}";
 
                     var response = JsonConvert.DeserializeObject<PlacesAutoCompleteResult>(await client.GetStringAsync(urlBusca));
 
@@ -190,7 +190,7 @@ namespace PELLATRA.Views
 
             using (HttpClient client = new HttpClient())
             {
-                var query = $@"https://maps.googleapis.com/maps/api/place/details/json?placeid={LocalSelecionado.place_id}&key={AppConstants.API_KEY_MAPS}";
+                var query = $@"{AppConstants.HOST_GOOGLE_MAPS}/maps/api/place/details/json?placeid={LocalSelecionado.place_id}&key={AppConstants.API_KEY_MAPS}";
 
                 var response = JsonConvert.DeserializeObject<RootPlaceDetails>(await client.GetStringAsync(query));
 

@@ -85,7 +85,7 @@ namespace PELLATRA.Views.Popups
                     {
                         using (var httpClient = new HttpClient())
                         {
-                            string resultado = await httpClient.GetStringAsync(string.Format(@"https://maps.googleapis.com/maps/api/geocode/json?address={0}&key={1}", EnderecoDigitado, AppConstants.API_KEY_MAPS));
+                            string resultado = await httpClient.GetStringAsync(string.Format(@"{2}/maps/api/geocode/json?address={0}&key={1}", EnderecoDigitado, AppConstants.API_KEY_MAPS, AppConstants.HOST_GOOGLE_MAPS));
 
                             var enderecosEncontrados = JsonConvert.DeserializeObject<GeocodingContract>(resultado);
 
