@@ -253,10 +253,18 @@ namespace Telefone
             }
             for (var atual = elemento; atual != null; atual = atual.Parent)
             {
-                if (atual is View vista && vista.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer toque)
+                // A touch lands on the view itself, or on a view laid over the same grid cell.
+                var candidatos = new List<Element> { atual };
+                if (atual.Parent is Grid grade && atual is View celula)
+                    candidatos.AddRange(grade.Children.Where(v => v != atual && v.IsVisible && Grid.GetRow(v) == Grid.GetRow(celula)
+                        && Grid.GetColumn(v) <= Grid.GetColumn(celula) && Grid.GetColumn(celula) < Grid.GetColumn(v) + Grid.GetColumnSpan(v)));
+                foreach (var vista in candidatos.OfType<View>())
                 {
-                    toque.SendTapped(vista);
-                    return;
+                    if (vista.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer toque)
+                    {
+                        toque.SendTapped(vista);
+                        return;
+                    }
                 }
             }
             throw new InvalidOperationException("nada a tocar em " + elemento);

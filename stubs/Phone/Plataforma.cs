@@ -142,7 +142,7 @@ namespace Telefone
             return new MemoryStream(await cliente.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Sem armazenamento isolado no telefone de teste.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new ArmazenamentoDoApp();
 
         public void OpenUriAction(Uri uri) => _escrever("ABRIR URI: " + uri.OriginalString);
 
@@ -164,6 +164,27 @@ namespace Telefone
         }
 
         static readonly System.Collections.Generic.HashSet<System.Threading.Timer> _timers = new System.Collections.Generic.HashSet<System.Threading.Timer>();
+    }
+
+    /// <summary>The app's private storage (Forms keeps its image cache there), in a temporary folder.</summary>
+    class ArmazenamentoDoApp : IIsolatedStorageFile
+    {
+        static readonly string Raiz = Path.Combine(Path.GetTempPath(), "pellatra-telefone-" + Environment.ProcessId);
+
+        static string Caminho(string path) => Path.Combine(Raiz, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Caminho(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Caminho(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Caminho(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Caminho(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Caminho(path), mode, access, share));
     }
 
     /// <summary>No animations run on the text screen: a ticker that never fires.</summary>
