@@ -49,6 +49,15 @@ namespace PELLATRA.Tests
             return url;
         }
 
+        /// <summary>The user's meetup with this name, as the back end holds it.</summary>
+        public static System.Text.Json.JsonElement Encontro(int idUsuario, string nome)
+        {
+            foreach (var encontro in System.Text.Json.JsonDocument.Parse(Get("/api/Encontro/GetEncontrosUsuario?idUsuario=" + idUsuario)).RootElement.EnumerateArray())
+                if (encontro.GetProperty("nome").GetString() == nome)
+                    return encontro;
+            throw new InvalidOperationException("sem encontro " + nome);
+        }
+
         public static string Get(string caminho)
         {
             using var cliente = new HttpClient();
