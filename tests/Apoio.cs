@@ -72,11 +72,15 @@ namespace PELLATRA.Tests
     public abstract class TesteDoApp : IDisposable
     {
         protected Aparelho Telefone;
-        readonly string _pasta = Path.Combine(Path.GetTempPath(), "pellatra-teste-" + Guid.NewGuid().ToString("N"));
+        readonly string _raiz = Path.Combine(Path.GetTempPath(), "pellatra-teste-" + Guid.NewGuid().ToString("N"));
+        string _pasta;
 
-        protected string Abrir(string tokenFacebook = null, bool sessaoFacebook = false, string posicao = "-23.5600,-46.6600")
+        /// <summary>Starts the app on a fresh install (a new data folder), unless reinstalar is false.</summary>
+        protected string Abrir(string tokenFacebook = null, bool sessaoFacebook = false, string posicao = "-23.5600,-46.6600", bool reinstalar = true)
         {
             _ = Servidor.Url;
+            if (reinstalar || _pasta == null)
+                _pasta = Path.Combine(_raiz, Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _pasta);
             Environment.SetEnvironmentVariable("PHONE_FACEBOOK_TOKEN", tokenFacebook);
             Environment.SetEnvironmentVariable("PHONE_FACEBOOK_LOGGED_IN", sessaoFacebook ? "true" : null);
@@ -87,7 +91,7 @@ namespace PELLATRA.Tests
         }
 
         /// <summary>Opens the app a second time on the same install, as a new start of the process.</summary>
-        protected string Reabrir() => Abrir(Environment.GetEnvironmentVariable("PHONE_FACEBOOK_TOKEN"));
+        protected string Reabrir() => Abrir(Environment.GetEnvironmentVariable("PHONE_FACEBOOK_TOKEN"), reinstalar: false);
 
         protected string Executar(params string[] comandos)
         {
@@ -127,7 +131,7 @@ namespace PELLATRA.Tests
 
         public void Dispose()
         {
-            try { Directory.Delete(_pasta, true); } catch (IOException) { }
+            try { Directory.Delete(_raiz, true); } catch (IOException) { }
         }
     }
 }

@@ -241,7 +241,7 @@ namespace PELLATRA.Views
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    if ((quantidadeConfirmados > 0) && (EncontroAtual.Categoria != "preselecionado"))
+                    if ((quantidadeConfirmados > 0) && (EncontroAtual.CategoriaID != "preselecionado"))
                     {
                         // DisplayAlert returns true for "Manter o local escolhido". False means
                         // the organizer chose to restart the venue vote.
