@@ -58,6 +58,26 @@ namespace PELLATRA.Tests
             throw new InvalidOperationException("sem encontro " + nome);
         }
 
+        /// <summary>Arranges a meetup on the back end as the app posts it (a chosen place when placeId is given), inviting these Facebook ids.</summary>
+        public static int CriarEncontro(int idUsuario, string nome, DateTime quando, string placeId, params string[] amigos)
+        {
+            var corpo = System.Text.Json.JsonSerializer.Serialize(new
+            {
+                UsuarioID = idUsuario,
+                Nome = nome,
+                CategoriaID = "bar",
+                Data = quando < DateTime.Now ? quando : DateTime.Now,
+                DataHorario = quando,
+                DataLimiteRespostaConvidado = quando.AddHours(-1),
+                NomeLocalPreSelecionado = placeId == null ? null : "Mesa",
+                EstabelecimentoSelecionadoCriacao = placeId == null ? null : new { place_id = placeId },
+                Amigos = Array.ConvertAll(amigos, a => new { Id = a })
+            });
+            using var cliente = new HttpClient();
+            var resposta = cliente.PostAsync(Url + "/api/Encontro/Post", new StringContent(corpo, System.Text.Encoding.UTF8, "application/json")).Result;
+            return System.Text.Json.JsonDocument.Parse(resposta.Content.ReadAsStringAsync().Result).RootElement.GetProperty("id").GetInt32();
+        }
+
         public static string Get(string caminho)
         {
             using var cliente = new HttpClient();
