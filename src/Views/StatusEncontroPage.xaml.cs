@@ -79,10 +79,10 @@ namespace PELLATRA.Views
             ProximaPagina = null;
             lbInstrucao.Text = "";
 
-            if (status == "Confirmacao" || status == "Cancelado")
-                DefinirAcao("VER DETALHES", "", () => new DetalhesEncontroPage(EncontroAtual));
-            else if (EncontroAtual.EstaAguardandoConfirmacaoPresenca)
+            if (status != "Cancelado" && EncontroAtual.EstaAguardandoConfirmacaoPresenca)
                 DefinirAcao("CONFIRMAR PRESENÇA", "Você foi convidado para este Encontro.", () => new ConfirmacaoPresencaPage(EncontroAtual));
+            else if (status == "Confirmacao" || status == "Cancelado")
+                DefinirAcao("VER DETALHES", "", () => new DetalhesEncontroPage(EncontroAtual));
             else if (status == "Selecao" && organizador)
                 DefinirAcao("SELECIONAR ESTABELECIMENTOS", "Todos responderam. Escolha as opções para a votação.", () => new SelecaoEstabelecimentosPage(EncontroAtual));
             else if (status == "Votacao" && convite?.Aceite == true && convite.Voto != true)

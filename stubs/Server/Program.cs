@@ -176,7 +176,9 @@ app.MapGet("/api/Encontro/GetRemoverAvisoCancelamentoParticipacao", (int idEncon
     var convite = banco.Encontros.FirstOrDefault(e => e.ID == idEncontro)?.EncontroUsuario.FirstOrDefault(c => c.UsuarioID == idUsuario);
     if (convite == null)
         return Results.NotFound();
+    // The organiser has seen the withdrawal: the guest is left as one to invite again.
     convite.DataAceite = null;
+    convite.Aceite = null;
     return Results.Json(true);
 }));
 

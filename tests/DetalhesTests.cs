@@ -1,0 +1,94 @@
+using System;
+using System.Threading;
+using Xunit;
+
+namespace PELLATRA.Tests
+{
+    public class DetalhesTests : TesteDoApp
+    {
+        readonly string Titulo = "Det" + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+        int UsuarioDe(string token, string nome)
+        {
+            EntrarComFacebook(token, nome);
+            return App.UsuarioLogado.ID;
+        }
+
+        string AbrirDetalhes()
+        {
+            Aguardar(Titulo.ToUpper());
+            Executar("tap " + Titulo.ToUpper());
+            return Aguardar("DetalhesEncontroPage");
+        }
+
+        [Fact]
+        public void OrganizadorNavegaChamaUberCompartilhaVeOMapaAcrescentaConvidadosECancela()
+        {
+            UsuarioDe("token-bruno", "Bruno Lima");
+            var carla = UsuarioDe("token-carla", "Carla Dias");
+            var id = Servidor.CriarEncontro(carla, Titulo, DateTime.Now.AddDays(1), "lugar-cantina");
+            Reabrir();
+
+            var tela = AbrirDetalhes();
+            Assert.Contains("lbEnderecoLocal: Mesa - Cantina Bela Vista", tela);
+            Assert.Contains("ABRIR URI: geo:-23.56,-46.645?q=-23.56,-46.645(Cantina Bela Vista)", Executar("tap Navegar"));
+            Assert.Contains("ABRIR URI: https://m.uber.com/ul/?client_id=YOUR_UBER_CLIENT_ID&action=setPickup&pickup=my_location&dropoff[formatted_address]=Rua Treze de Maio, 700", Executar("tap Uber"));
+
+            Executar("tap Compartilhar");
+            Assert.Contains($"COMPARTILHAR: {Titulo} | Você foi convidado para o encontro: \"{Titulo}\"", Executar("tap Link"));
+            Executar("tap Compartilhar");
+            Assert.Contains("COMPARTILHAR IMAGEM: https://app.encontros.example/Encontro/PrintScreen/?id=" + id, Executar("tap Imagem"));
+
+            Assert.Contains("=== NavigationPage > MapaPopupPage: Cantina Bela Vista", Executar("tap Endereço"));
+            Executar("back");
+
+            Executar("tap btAdicionarConvidados", "tap Amigos do Facebook");
+            Assert.Contains("AcrescentarConvidadosPage", Telefone.Tela());
+            Assert.Contains("Selecione ao menos um amigo", Executar("tap btEnviarConvite"));
+            Executar("tap FECHAR", "tap Bruno Lima");
+            Assert.Contains("Convites enviados com sucesso.", Executar("tap btEnviarConvite"));
+            Executar("tap FECHAR");
+            Aguardar("lbNomeAmigo: Bruno Lima");
+
+            Executar("tap btCancelarEncontro");
+            Aguardar("ALERTA: Confirme a ação | Deseja cancelar esse Encontro?");
+            Executar("answer SIM");
+            Aguardar("=== NavigationPage > MainPage");
+            Assert.Equal("Cancelado", Servidor.Encontro(carla, Titulo).GetProperty("status").GetString());
+        }
+
+        [Fact]
+        public void DesistenciaDoConvidadoAvisaOOrganizadorDepoisDoEncontroEOConviteEReenviado()
+        {
+            var quando = DateTime.Now.AddMinutes(DateTime.Now.Second < 45 ? 1 : 2);
+            quando = quando.AddSeconds(-quando.Second).AddMilliseconds(-quando.Millisecond);
+            var ana = UsuarioDe("token-ana", "Ana Souza");
+            var carla = UsuarioDe("token-carla", "Carla Dias");
+            Servidor.CriarEncontro(carla, Titulo, quando, "lugar-cafe-grao", "1001");
+
+            EntrarComFacebook("token-ana", "Ana Souza");
+            Aguardar(Titulo.ToUpper());
+            Assert.Contains("btAcao: [CONFIRMAR PRESENÇA]", Executar("tap " + Titulo.ToUpper()));
+            Executar("tap btAcao");
+            Executar("tap CONFIRMAR");
+            Aguardar("btAcao: [VER DETALHES]");
+            Executar("tap btAcao", "tap btCancelarParticipacao");
+            Aguardar("ALERTA: Cancelar Participação");
+            Executar("answer SIM");
+            Aguardar("=== NavigationPage > StatusEncontroPage");
+
+            while (DateTime.Now <= quando)
+                Thread.Sleep(500);
+            EntrarComFacebook("token-carla", "Carla Dias");
+            AbrirDetalhes();
+            Aguardar("ALERTA: Desistências do Encontro | Os seguintes amigos cancelaram a presença nesse encontro: Ana Souza.");
+            Executar("answer OK", "back");
+
+            AbrirDetalhes();
+            Aguardar("btReenviarConvite: [Reenviar Convite]");
+            Executar("tap btReenviarConvite");
+            var convite = Servidor.Encontro(carla, Titulo).GetProperty("encontroUsuario")[0];
+            Assert.Equal(System.Text.Json.JsonValueKind.Null, convite.GetProperty("dataRecusa").ValueKind);
+        }
+    }
+}
