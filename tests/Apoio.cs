@@ -124,7 +124,7 @@ namespace PELLATRA.Tests
         protected string Aguardar(string texto, double segundos = 15)
         {
             var tela = Telefone.AguardarTexto(texto, segundos);
-            Assert.Contains(texto, tela);
+            Assert.True(tela.Contains(texto), $"Sem \"{texto}\" na tela:\n{tela}");
             return tela;
         }
 

@@ -68,6 +68,7 @@ namespace PELLATRA.Tests
             var detalhes = Executar("tap " + Titulo.ToUpper());
             Assert.Contains("DetalhesEncontroPage", detalhes);
             Assert.Contains("lbEnderecoLocal: Bar da Esquina", detalhes);
+            Aguardar("wvMapa: HTML");
         }
     }
 }

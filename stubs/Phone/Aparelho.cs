@@ -186,7 +186,7 @@ namespace Telefone
                 case "answer":
                     {
                         AlertArguments alerta;
-                        lock (_trava) alerta = _alertas.FirstOrDefault();
+                        lock (_trava) alerta = _alertas.LastOrDefault();
                         if (alerta == null)
                             throw new InvalidOperationException("nenhum alerta aberto");
                         if (resto != alerta.Accept && resto != alerta.Cancel)
@@ -399,7 +399,7 @@ namespace Telefone
             });
             lock (_trava)
                 foreach (var alerta in _alertas)
-                    sb.AppendLine($"ALERTA: {alerta.Title} | {alerta.Message} [{alerta.Accept}]" + (alerta.Cancel != null ? $" [{alerta.Cancel}]" : ""));
+                    sb.AppendLine($"ALERTA: {alerta.Title} | {alerta.Message} " + string.Join(" ", new[] { alerta.Accept, alerta.Cancel }.Where(b => b != null).Select(b => $"[{b}]")));
             return sb.ToString();
         }
 
