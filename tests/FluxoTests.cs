@@ -12,13 +12,14 @@ namespace PELLATRA.Tests
         readonly string Titulo = "Fluxo" + Guid.NewGuid().ToString("N").Substring(0, 6);
         static readonly string Dia = DateTime.Now.AddDays(2).ToString("dd/MM/yyyy");
 
-        void CriarEConvidarBruno()
+        void CriarEConvidarBrunoECarla()
         {
             EntrarComFacebook("token-bruno", "Bruno Lima");
+            EntrarComFacebook("token-carla", "Carla Dias");
             EntrarComFacebook("token-ana", "Ana Souza");
             Executar("tap btCriarEncontro", "tap Bar", "type etTitulo " + Titulo, "date dpDataEncontro " + Dia, "time tpHorario 20:00",
                 "date dpDataLimiteResposta " + Dia, "time tpHorarioLimiteResposta 18:00", "tap Usar minha localização atual", "tap PROSSEGUIR", "tap btConfirmar");
-            Executar("tap Bruno Lima");
+            Executar("tap Bruno Lima", "tap Carla Dias");
             var convite = Executar("tap CONVIDAR");
             Assert.Contains("ConvidarAmigosPopupPage", convite);
             Assert.Contains("COMPARTILHAR: " + Titulo, Executar("tap Convidar"));
@@ -31,12 +32,17 @@ namespace PELLATRA.Tests
             return Executar("tap " + Titulo.ToUpper());
         }
 
-        void BrunoConfirma()
+        void BrunoConfirmaECarlaRecusa()
         {
             Assert.Contains("btAcao: [CONFIRMAR PRESENÇA]", AbrirEncontro("token-bruno", "Bruno Lima"));
             Executar("tap btAcao", "tap Usar minha localização atual");
             Executar("tap CONFIRMAR");
             Aguardar("Aguardando os demais participantes.");
+            Assert.Contains("lbStatus: Aguardando confirmação dos convidados", Telefone.Tela());
+
+            AbrirEncontro("token-carla", "Carla Dias");
+            Executar("tap btAcao", "tap RECUSAR");
+            Aguardar("Você recusou este Encontro.");
             Assert.Contains("lbStatus: Seleção de estabelecimentos", Telefone.Tela());
         }
 
@@ -44,8 +50,22 @@ namespace PELLATRA.Tests
         {
             Assert.Contains("btAcao: [SELECIONAR ESTABELECIMENTOS]", AbrirEncontro("token-ana", "Ana Souza"));
             Executar("tap btAcao");
-            Aguardar("Bar da Esquina");
-            Executar("tap Bar da Esquina", "tap PROSSEGUIR");
+            var lista = Aguardar("Bar da Esquina");
+            // One pick per guest who accepted; the places are the category's, nearest the midpoint first.
+            Assert.Contains("lbTituloQuantidadeEscolhas: Escolha 1 opção", lista);
+            Assert.True(lista.IndexOf("Bar da Esquina") < lista.IndexOf("Boteco da Vila") && lista.IndexOf("Boteco da Vila") < lista.IndexOf("Choperia Central"), lista);
+            Assert.False(lista.Contains("Café do Grão"), lista);
+            Assert.Contains("Selecione mais 1 estabelecimento(s) para prosseguir", Executar("tap PROSSEGUIR"));
+            Executar("tap FECHAR", "tap Bar da Esquina");
+            var selecao = Executar("tap Boteco da Vila");
+            Assert.Contains("slConteudo: (tocável) (cor #FFFCDE00)", selecao);
+            Assert.DoesNotContain("slConteudo: (tocável) (cor #FF336685)", selecao);
+            Assert.Contains("lbQuantidadeEstabelecimentosRestantes: 0", selecao);
+
+            Executar("tap PROSSEGUIR", "date dpDataLimiteResposta " + Dia, "time tpHorarioLimiteResposta 19:55");
+            Assert.Contains("Informe ao menos 10 minutos de antecedência", Executar("tap ENVIAR"));
+            Executar("date dpDataLimiteResposta " + DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy"));
+            Assert.Contains("lbErroLimite: Informe uma data futura", Executar("tap ENVIAR"));
             Executar("date dpDataLimiteResposta " + Dia, "time tpHorarioLimiteResposta 19:00", "tap ENVIAR");
             Aguardar("=== NavigationPage > MainPage");
         }
@@ -53,14 +73,16 @@ namespace PELLATRA.Tests
         [Fact]
         public void ConvidadoConfirmaOrganizadorSelecionaConvidadoVotaEODetalheMostraOLocal()
         {
-            CriarEConvidarBruno();
-            BrunoConfirma();
+            CriarEConvidarBrunoECarla();
+            BrunoConfirmaECarlaRecusa();
             AnaSelecionaOsLocais();
             Assert.Equal("Votacao", Servidor.Encontro(App.UsuarioLogado.ID, Titulo).GetProperty("status").GetString());
 
             Assert.Contains("btAcao: [VOTAR]", AbrirEncontro("token-bruno", "Bruno Lima"));
             Executar("tap btAcao");
             Aguardar("Bar da Esquina");
+            Assert.Contains("slConteudo: (tocável) (cor #FF336685)", Executar("tap Bar da Esquina"));
+            Assert.DoesNotContain("slConteudo: (tocável) (cor #FF336685)", Executar("tap Bar da Esquina"));
             Executar("tap Bar da Esquina", "tap ENVIAR");
             Aguardar("=== NavigationPage > MainPage");
             Aguardar("Encontro marcado");
