@@ -104,5 +104,22 @@ namespace PELLATRA.Tests
             Aguardar("ALERTA: Falha ao entrar");
             Assert.Contains("=== LoginPage", Executar("answer OK"));
         }
+
+        [Fact]
+        public void EntradaPelaPaginaWebDoFacebookSoComTokenNoRedirecionamento()
+        {
+            Abrir();
+            PularTutorial();
+            Telefone.Principal.Invocar(() => Xamarin.Forms.Application.Current.MainPage = new Views.FacebookLoginPage());
+            void Navegar(string url) => Telefone.Principal.Invocar(() =>
+                ((Xamarin.Forms.IWebViewController)Xamarin.Forms.NameScopeExtensions.FindByName<Xamarin.Forms.WebView>(Xamarin.Forms.Application.Current.MainPage, "wvLogin"))
+                    .SendNavigated(new Xamarin.Forms.WebNavigatedEventArgs(Xamarin.Forms.WebNavigationEvent.NewPage, null, url, Xamarin.Forms.WebNavigationResult.Success)));
+
+            Navegar("https://www.facebook.com/connect/login_success.html#error=access_denied");
+            Assert.Contains("=== FacebookLoginPage", Telefone.Aguardar());
+
+            Navegar("https://www.facebook.com/connect/login_success.html#access_token=token-bruno&expires_in=5183999");
+            Aguardar("lbNomeUsuario: Bruno Lima");
+        }
     }
 }
