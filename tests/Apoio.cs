@@ -106,7 +106,7 @@ namespace PELLATRA.Tests
             Environment.SetEnvironmentVariable("PHONE_FACEBOOK_LOGGED_IN", sessaoFacebook ? "true" : null);
             Environment.SetEnvironmentVariable("PHONE_POSITION", posicao);
             ZerarEstadoDoProcesso();
-            Telefone = new Aparelho { Quietude = TimeSpan.FromMilliseconds(200) };
+            Telefone = new Aparelho { Quietude = TimeSpan.FromMilliseconds(300) };
             return Telefone.Abrir(() => new App());
         }
 

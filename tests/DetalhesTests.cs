@@ -68,7 +68,8 @@ namespace PELLATRA.Tests
 
             EntrarComFacebook("token-ana", "Ana Souza");
             Aguardar(Titulo.ToUpper());
-            Assert.Contains("btAcao: [CONFIRMAR PRESENÇA]", Executar("tap " + Titulo.ToUpper()));
+            Executar("tap " + Titulo.ToUpper());
+            Aguardar("btAcao: [CONFIRMAR PRESENÇA]");
             Executar("tap btAcao");
             Executar("tap CONFIRMAR");
             Aguardar("btAcao: [VER DETALHES]");

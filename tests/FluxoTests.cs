@@ -29,7 +29,8 @@ namespace PELLATRA.Tests
         {
             EntrarComFacebook(token, nome);
             Aguardar(Titulo.ToUpper());
-            return Executar("tap " + Titulo.ToUpper());
+            Executar("tap " + Titulo.ToUpper());
+            return Aguardar("btAcao: [");
         }
 
         void BrunoConfirmaECarlaRecusa()

@@ -103,6 +103,8 @@ namespace Telefone
             }
             if (verbo == "push" || verbo == "open-push")
             {
+                if (!OneSignal.Current.Initialized)
+                    throw new InvalidOperationException("o OneSignal não foi iniciado pelo app");
                 var partes = resto.Split('|');
                 var notificacao = new OSNotification
                 {

@@ -110,7 +110,7 @@ namespace Telefone
 
         public void BeginInvokeOnMainThread(Action action) => _principal.Enfileirar(action);
 
-        public Ticker CreateTicker() => new TickerParado();
+        public Ticker CreateTicker() => new TickerDoAparelho(_principal);
 
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
@@ -187,11 +187,22 @@ namespace Telefone
             Task.FromResult<Stream>(new FileStream(Caminho(path), mode, access, share));
     }
 
-    /// <summary>No animations run on the text screen: a ticker that never fires.</summary>
-    class TickerParado : Ticker
+    /// <summary>The animation ticker: signals on the main thread about sixty times a second while enabled.</summary>
+    class TickerDoAparelho : Ticker
     {
-        protected override void DisableTimer() { }
-        protected override void EnableTimer() { }
+        readonly ThreadPrincipal _principal;
+        System.Threading.Timer _timer;
+
+        public TickerDoAparelho(ThreadPrincipal principal) => _principal = principal;
+
+        protected override void EnableTimer() =>
+            _timer = new System.Threading.Timer(_ => _principal.Enfileirar(() => SendSignals()), null, 16, 16);
+
+        protected override void DisableTimer()
+        {
+            _timer?.Dispose();
+            _timer = null;
+        }
     }
 
     class RecursosDoSistema : ISystemResourcesProvider

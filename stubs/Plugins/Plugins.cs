@@ -39,11 +39,18 @@ namespace Com.OneSignal
     {
         public static OneSignal Current { get; } = new OneSignal();
 
+        public string AppId { get; private set; }
+        public OSInFocusDisplayOption InFocusDisplayOption { get; private set; }
+        public bool Initialized { get; private set; }
         public Action<OSNotification> NotificationReceived { get; private set; }
         public Action<OSNotificationOpenedResult> NotificationOpened { get; private set; }
         public Dictionary<string, string> Tags { get; } = new Dictionary<string, string>();
 
-        public OneSignal StartInit(string appId) => this;
+        public OneSignal StartInit(string appId)
+        {
+            AppId = appId;
+            return this;
+        }
 
         public OneSignal HandleNotificationReceived(Action<OSNotification> handler)
         {
@@ -57,9 +64,16 @@ namespace Com.OneSignal
             return this;
         }
 
-        public OneSignal InFocusDisplaying(OSInFocusDisplayOption option) => this;
+        public OneSignal InFocusDisplaying(OSInFocusDisplayOption option)
+        {
+            InFocusDisplayOption = option;
+            return this;
+        }
 
-        public void EndInit() { }
+        public void EndInit()
+        {
+            Initialized = true;
+        }
 
         public void SendTag(string key, string value)
         {
