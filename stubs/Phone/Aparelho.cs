@@ -41,6 +41,7 @@ namespace Telefone
         /// </summary>
         public Aparelho()
         {
+            Rede.Observar();
             Principal.AposCadaTrabalho = AtualizarPaginasVisiveis;
             Principal.AoFalhar = e => Escrever("ERRO: " + e);
 
@@ -355,11 +356,11 @@ namespace Telefone
             }
         }
 
-        /// <summary>Waits until the main thread has been idle for Quietude (at most 15 s), then returns the screen.</summary>
+        /// <summary>Waits until no request is on the network and the main thread has been idle for Quietude (at most 15 s), then returns the screen.</summary>
         public string Aguardar()
         {
             var limite = DateTime.Now.AddSeconds(15);
-            while (DateTime.Now < limite && !(Principal.Ociosa && DateTime.Now - Principal.UltimaAtividade > Quietude))
+            while (DateTime.Now < limite && !(Rede.Ociosa && Principal.Ociosa && DateTime.Now - Principal.UltimaAtividade > Quietude))
                 Thread.Sleep(20);
             return Tela();
         }
@@ -440,6 +441,40 @@ namespace Telefone
                 default:
                     return cor != "" ? nome + "(tocável)" + cor : null;
             }
+        }
+    }
+
+    /// <summary>The phone's network activity: HTTP requests started and not yet answered.</summary>
+    static class Rede
+    {
+        static int _emAndamento;
+
+        public static bool Ociosa => Volatile.Read(ref _emAndamento) == 0;
+
+        static Rede()
+        {
+            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new Observador<System.Diagnostics.DiagnosticListener>(ouvinte =>
+            {
+                if (ouvinte.Name == "HttpHandlerDiagnosticListener")
+                    ouvinte.Subscribe(new Observador<KeyValuePair<string, object>>(evento =>
+                    {
+                        if (evento.Key == "System.Net.Http.HttpRequestOut.Start")
+                            Interlocked.Increment(ref _emAndamento);
+                        else if (evento.Key == "System.Net.Http.HttpRequestOut.Stop")
+                            Interlocked.Decrement(ref _emAndamento);
+                    }));
+            }));
+        }
+
+        public static void Observar() { }
+
+        class Observador<T> : IObserver<T>
+        {
+            readonly Action<T> _aoReceber;
+            public Observador(Action<T> aoReceber) => _aoReceber = aoReceber;
+            public void OnNext(T valor) => _aoReceber(valor);
+            public void OnError(Exception erro) { }
+            public void OnCompleted() { }
         }
     }
 
