@@ -73,9 +73,14 @@ namespace PELLATRA.Tests
                 EstabelecimentoSelecionadoCriacao = placeId == null ? null : new { place_id = placeId },
                 Amigos = Array.ConvertAll(amigos, a => new { Id = a })
             });
+            return System.Text.Json.JsonDocument.Parse(Post("/api/Encontro/Post", corpo)).RootElement.GetProperty("id").GetInt32();
+        }
+
+        public static string Post(string caminho, string json)
+        {
             using var cliente = new HttpClient();
-            var resposta = cliente.PostAsync(Url + "/api/Encontro/Post", new StringContent(corpo, System.Text.Encoding.UTF8, "application/json")).Result;
-            return System.Text.Json.JsonDocument.Parse(resposta.Content.ReadAsStringAsync().Result).RootElement.GetProperty("id").GetInt32();
+            var resposta = cliente.PostAsync(Url + caminho, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+            return resposta.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
         }
 
         public static string Get(string caminho)

@@ -60,8 +60,7 @@ namespace PELLATRA.Tests
         [Fact]
         public void DesistenciaDoConvidadoAvisaOOrganizadorDepoisDoEncontroEOConviteEReenviado()
         {
-            var quando = DateTime.Now.AddMinutes(DateTime.Now.Second < 45 ? 1 : 2);
-            quando = quando.AddSeconds(-quando.Second).AddMilliseconds(-quando.Millisecond);
+            var quando = DateTime.Now.AddSeconds(40);
             var ana = UsuarioDe("token-ana", "Ana Souza");
             var carla = UsuarioDe("token-carla", "Carla Dias");
             Servidor.CriarEncontro(carla, Titulo, quando, "lugar-cafe-grao", "1001");
@@ -90,6 +89,31 @@ namespace PELLATRA.Tests
             Executar("tap btReenviarConvite");
             var convite = Servidor.Encontro(carla, Titulo).GetProperty("encontroUsuario")[0];
             Assert.Equal(System.Text.Json.JsonValueKind.Null, convite.GetProperty("dataRecusa").ValueKind);
+        }
+
+        [Fact]
+        public void DesistenciaDepoisDaVotacaoPodeReiniciarASelecao()
+        {
+            var ana = UsuarioDe("token-ana", "Ana Souza");
+            var bruno = UsuarioDe("token-bruno", "Bruno Lima");
+            var carla = UsuarioDe("token-carla", "Carla Dias");
+            var quando = DateTime.Now.AddSeconds(5);
+            var id = Servidor.CriarEncontro(carla, Titulo, quando, null, "1001", "1002");
+            foreach (var convidado in new[] { ana, bruno })
+                Servidor.Get($"/api/Encontro/GetAtualizarPresencaConvidado?idUsuario={convidado}&idEncontro={id}&comparecera=True&cep=&latitude=-23.55&longitude=-46.65");
+            Servidor.Post($"/api/Encontro/PostEstabelecimentosVotacaoEncontro?idEncontro={id}&dataLimiteRespostaConvidado={Uri.EscapeDataString(quando.ToString("yyyy-MM-dd HH:mm:ss"))}", "[{\"place_id\":\"lugar-bar-esquina\"}]");
+            foreach (var convidado in new[] { ana, bruno })
+                Servidor.Post($"/api/Encontro/PostVotoEstabelecimentoEncontro?idEncontro={id}&idUsuario={convidado}", "{\"Id\":\"lugar-bar-esquina\"}");
+            Servidor.Get($"/api/Encontro/GetAtualizarPresencaConvidado?idUsuario={ana}&idEncontro={id}&comparecera=False");
+            while (DateTime.Now <= quando)
+                Thread.Sleep(200);
+
+            Reabrir();
+            AbrirDetalhes();
+            Aguardar("ALERTA: Desistências do Encontro | Os seguintes amigos cancelaram a presença nesse encontro: Ana Souza. O que você deseja fazer? [Manter o local escolhido] [Iniciar novamente a votação]");
+            Executar("answer Iniciar novamente a votação");
+            Aguardar("btAcao: [SELECIONAR ESTABELECIMENTOS]");
+            Assert.Equal("Selecao", Servidor.Encontro(carla, Titulo).GetProperty("status").GetString());
         }
     }
 }

@@ -2,7 +2,6 @@
 // renderers would (enabled, Appearing; the page it covers Disappearing), holds alerts until the
 // user answers, and prints the top page as text after each command.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;

@@ -206,7 +206,7 @@ app.MapGet("/api/Encontro/GetAtualizarStatusEncontro", (int idEncontro, string s
     return Results.Json(true);
 }));
 
-app.MapGet("/api/Encontro/GetEstabelecimentosParaSelecao", (int idEncontro, HttpRequest req) => banco.Executar(() =>
+app.MapGet("/api/Encontro/GetEstabelecimentosParaSelecao", (int idEncontro) => banco.Executar(() =>
 {
     var encontro = banco.Encontros.FirstOrDefault(e => e.ID == idEncontro);
     if (encontro == null)
