@@ -388,7 +388,7 @@ namespace Telefone
                 var pagina = PaginaDoTopo();
                 if (pagina == null)
                     return;
-                sb.AppendLine($"=== {string.Join(" > ", (pagina is PopupPage ? new List<Page> { pagina } : _visiveis).Select(p => p.GetType().Name))}: {pagina.Title ?? _visiveis.LastOrDefault(p => p.Title != null)?.Title} ===");
+                sb.AppendLine($"=== {string.Join(" > ", (pagina is PopupPage ? new List<Page> { pagina } : _visiveis).Select(p => p.GetType().Name))}: {(pagina is PopupPage ? pagina.Title : pagina.Title ?? _visiveis.LastOrDefault(p => p.Title != null)?.Title)} ===");
                 var menu = _visiveis.SelectMany(p => p.ToolbarItems).Select(t => $"[{t.Text}]").ToList();
                 if (menu.Count > 0 && !(pagina is PopupPage))
                     sb.AppendLine("menu: " + string.Join(" ", menu));
