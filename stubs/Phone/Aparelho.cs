@@ -31,7 +31,7 @@ namespace Telefone
         public ThreadPrincipal Principal { get; } = new ThreadPrincipal();
 
         /// <summary>How long the main thread must stay quiet to count as idle.</summary>
-        public TimeSpan Quietude { get; set; } = TimeSpan.FromMilliseconds(500);
+        public TimeSpan Quietude { get; set; } = TimeSpan.FromMilliseconds(800);
 
         /// <summary>
         /// Starts the phone's platform. The Facebook account (PHONE_FACEBOOK_TOKEN, and
