@@ -110,6 +110,7 @@ namespace PELLATRA.Tests
             Environment.SetEnvironmentVariable("PHONE_FACEBOOK_TOKEN", tokenFacebook);
             Environment.SetEnvironmentVariable("PHONE_FACEBOOK_LOGGED_IN", sessaoFacebook ? "true" : null);
             Environment.SetEnvironmentVariable("PHONE_POSITION", posicao);
+            Environment.SetEnvironmentVariable("PHONE_OFFLINE", null);
             ZerarEstadoDoProcesso();
             Telefone = new Aparelho { Quietude = TimeSpan.FromMilliseconds(300) };
             return Telefone.Abrir(() => new App());

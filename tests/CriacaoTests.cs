@@ -41,6 +41,9 @@ namespace PELLATRA.Tests
         {
             EntrarComFacebook("token-ana", "Ana Souza");
             PreencherDados("Cep");
+            global::Telefone.Gps.Posicao = null;
+            Assert.Contains("Falha ao obter localização", Executar("tap Usar minha localização atual"));
+            Executar("tap FECHAR");
 
             Executar("tap Informar o CEP de saída", "type etCEP 0130");
             Assert.Contains("btConfirmar: [Confirmar] (desativado)", Telefone.Tela());

@@ -57,6 +57,8 @@ namespace PELLATRA.Tests
             Assert.Contains("As senhas digitadas não conferem.", Executar("tap btRegistrarUsuario"));
             Executar("tap FECHAR", "type etNome Ma");
             Assert.Contains("Preencha todos os dados corretamente antes de prosseguir.", Executar("tap btRegistrarUsuario"));
+            global::Telefone.Conectividade.Conectado = false;
+            Assert.Contains("Internet não disponível.", Executar("tap FECHAR", "tap btRegistrarUsuario"));
         }
 
         [Fact]

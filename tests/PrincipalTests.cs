@@ -21,7 +21,9 @@ namespace PELLATRA.Tests
 
             Assert.Contains("COMPARTILHAR: VamoMarcar | Não sabe onde marcar", Executar("tap btConvidarAmigos"));
 
+            Assert.Equal(App.UsuarioLogado.ID.ToString(), Com.OneSignal.OneSignal.Current.Tags["userID"]);
             Assert.Contains("=== LoginPage", Executar("menu Sair"));
+            Assert.Equal("", Com.OneSignal.OneSignal.Current.Tags["userID"]);
             Assert.Null(global::Telefone.SessaoFacebook.TokenDaSessao);
             Assert.DoesNotContain("MainPage", Reabrir());
         }

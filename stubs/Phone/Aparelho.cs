@@ -35,8 +35,8 @@ namespace Telefone
 
         /// <summary>
         /// Starts the phone's platform. The Facebook account (PHONE_FACEBOOK_TOKEN, and
-        /// PHONE_FACEBOOK_LOGGED_IN=true when the SDK already holds its session) and the position
-        /// (PHONE_POSITION=lat,lng) are read from the environment.
+        /// PHONE_FACEBOOK_LOGGED_IN=true when the SDK already holds its session), the position
+        /// (PHONE_POSITION=lat,lng) and PHONE_OFFLINE=true are read from the environment.
         /// </summary>
         public Aparelho()
         {
@@ -57,6 +57,7 @@ namespace Telefone
 
             SessaoFacebook.TokenDaConta = Environment.GetEnvironmentVariable("PHONE_FACEBOOK_TOKEN");
             SessaoFacebook.TokenDaSessao = Environment.GetEnvironmentVariable("PHONE_FACEBOOK_LOGGED_IN") == "true" ? SessaoFacebook.TokenDaConta : null;
+            Conectividade.Conectado = Environment.GetEnvironmentVariable("PHONE_OFFLINE") != "true";
             var posicao = Environment.GetEnvironmentVariable("PHONE_POSITION")?.Split(',');
             Gps.Posicao = posicao?.Length == 2
                 ? new Position { Latitude = double.Parse(posicao[0], CultureInfo.InvariantCulture), Longitude = double.Parse(posicao[1], CultureInfo.InvariantCulture) }
