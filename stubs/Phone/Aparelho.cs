@@ -444,37 +444,28 @@ namespace Telefone
         }
     }
 
-    /// <summary>The phone's network activity: HTTP requests started and not yet answered.</summary>
-    static class Rede
+    /// <summary>The phone's network activity: HTTP requests started and not yet answered, from .NET's HTTP events.</summary>
+    sealed class Rede : System.Diagnostics.Tracing.EventListener
     {
         static int _emAndamento;
+        static Rede _instancia;
 
         public static bool Ociosa => Volatile.Read(ref _emAndamento) == 0;
 
-        static Rede()
+        public static void Observar() => _instancia ??= new Rede();
+
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource fonte)
         {
-            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new Observador<System.Diagnostics.DiagnosticListener>(ouvinte =>
-            {
-                if (ouvinte.Name == "HttpHandlerDiagnosticListener")
-                    ouvinte.Subscribe(new Observador<KeyValuePair<string, object>>(evento =>
-                    {
-                        if (evento.Key == "System.Net.Http.HttpRequestOut.Start")
-                            Interlocked.Increment(ref _emAndamento);
-                        else if (evento.Key == "System.Net.Http.HttpRequestOut.Stop")
-                            Interlocked.Decrement(ref _emAndamento);
-                    }));
-            }));
+            if (fonte.Name == "System.Net.Http")
+                EnableEvents(fonte, System.Diagnostics.Tracing.EventLevel.Informational);
         }
 
-        public static void Observar() { }
-
-        class Observador<T> : IObserver<T>
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs evento)
         {
-            readonly Action<T> _aoReceber;
-            public Observador(Action<T> aoReceber) => _aoReceber = aoReceber;
-            public void OnNext(T valor) => _aoReceber(valor);
-            public void OnError(Exception erro) { }
-            public void OnCompleted() { }
+            if (evento.EventName == "RequestStart")
+                Interlocked.Increment(ref _emAndamento);
+            else if (evento.EventName == "RequestStop")
+                Interlocked.Decrement(ref _emAndamento);
         }
     }
 
