@@ -3,8 +3,6 @@ using System.Linq;
 using PELLATRA.DataAccess;
 using PELLATRA.Models;
 using PELLATRA.Views.ContentViews;
-using Rg.Plugins.Popup.Extensions;
-using PELLATRA.Views.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
