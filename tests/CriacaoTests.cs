@@ -90,6 +90,7 @@ namespace PELLATRA.Tests
             Assert.Contains("DefinicaoLocalEncontroPage", Executar("tap PROSSEGUIR"));
 
             Assert.Contains("lbErroBuscaPorNome: Preencha o nome do local", Executar("tap btBuscar"));
+            global::Telefone.Gps.Posicao = null;
             Executar("type etBuscaNomeLocal Cantina", "tap btBuscar");
             Aguardar("Cantina Bela Vista, Rua Treze de Maio");
             Executar("select lvResultadosEndereco 0", "tap Confirmar");

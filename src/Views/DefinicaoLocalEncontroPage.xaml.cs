@@ -142,7 +142,7 @@ namespace PELLATRA.Views
 
                     // Waits at most 10 seconds for a fix; when no position comes back, the search
                     // runs without the location and radius bias.
-                    var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                    var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10)).ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : null);
 
                     if (position != null)
                     {
