@@ -37,6 +37,7 @@ namespace PELLATRA.Views
             if ((encontro.UsuarioID == App.UsuarioLogado.ID) && (encontro.Status.Trim() != "Cancelado"))
             {
                 btAdicionarConvidados.IsVisible = true;
+                btReenviarConvites.IsVisible = true;
                 btAdicionarConvidados.Clicked += async (s, e) =>
                 {
                     // The popup's second argument is true exactly when the logged-in user has no
