@@ -273,7 +273,7 @@ app.MapPost("/api/Encontro/PostVotoEstabelecimentoEncontro", (int idEncontro, in
 }));
 
 // ---- Facebook Graph API ----
-app.MapGet("/v2.9/me", (string access_token, HttpRequest req) =>
+app.MapGet("/v2.9/me", (string access_token, HttpRequest req) => banco.Executar(() =>
 {
     var conta = dados.ContasFacebook.FirstOrDefault(c => c.Token == access_token);
     if (conta == null)
@@ -291,9 +291,10 @@ app.MapGet("/v2.9/me", (string access_token, HttpRequest req) =>
         ["is_verified"] = true,
         ["link"] = $"{hostFotos}/{conta.Id}",
         ["picture"] = new { data = new { is_silhouette = false, url = $"{hostFotos}/{conta.Id}/picture" } },
-        ["friends"] = new { data = conta.Amigos.Select(id => dados.ContasFacebook.First(c => c.Id == id)).Select(a => new { id = a.Id, name = a.Nome }) }
+        // Like the Graph API, only friends who use the app (have a user in the back end).
+        ["friends"] = new { data = conta.Amigos.Where(id => banco.Usuarios.Any(u => u.FacebookID == id)).Select(id => dados.ContasFacebook.First(c => c.Id == id)).Select(a => new { id = a.Id, name = a.Nome }).ToList() }
     });
-});
+}));
 
 // ---- Google Maps web services ----
 app.MapGet("/maps/api/geocode/json", (string address) =>
