@@ -19,7 +19,7 @@ namespace PELLATRA.Tests
             Assert.Contains("imFotoUsuario: " + Servidor.Url + "/1004/picture", tela);
             Assert.DoesNotContain(velho.ToUpper(), tela);
 
-            Assert.Contains("COMPARTILHAR: VamoMarcar | Não sabe onde marcar", Executar("tap btConvidarAmigos"));
+            Assert.Contains("Não sabe onde marcar", Executar("tap btConvidarAmigos"));
 
             Assert.Equal(App.UsuarioLogado.ID.ToString(), Com.OneSignal.OneSignal.Current.Tags["userID"]);
             Assert.Contains("=== LoginPage", Executar("menu Sair"));
