@@ -49,6 +49,8 @@ namespace PELLATRA.Tests
             Assert.Contains("Convites enviados com sucesso.", Executar("tap btEnviarConvite"));
             Executar("tap FECHAR");
             Aguardar("lbNomeAmigo: Bruno Lima");
+            Assert.Contains("Convite enviado novamente.", Executar("tap btReenviarConvites"));
+            Executar("tap FECHAR");
 
             Executar("tap btCancelarEncontro");
             Aguardar("ALERTA: Confirme a ação | Deseja cancelar esse Encontro?");
@@ -76,6 +78,7 @@ namespace PELLATRA.Tests
             Aguardar("ALERTA: Cancelar Participação");
             Executar("answer SIM");
             Aguardar("=== NavigationPage > StatusEncontroPage");
+            Aguardar("imRecusado");
 
             while (DateTime.Now <= quando)
                 Thread.Sleep(500);

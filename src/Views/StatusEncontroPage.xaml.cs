@@ -17,6 +17,7 @@ namespace PELLATRA.Views
     {
         Encontro EncontroAtual;
         Func<Page> ProximaPagina;
+        bool AbriuPagina;
 
         public StatusEncontroPage(Encontro encontro, bool encontroExistente)
         {
@@ -35,13 +36,21 @@ namespace PELLATRA.Views
 
             // Pages that change the meetup (presence, selection, vote) send this message on
             // return, so the status is read again from the server.
-            MessagingCenter.Subscribe<RootPage>(this, AppConstants.MENSAGEM_ATUALIZAR_STATUS_ENCONTRO, async (s) =>
-            {
-                var encontroAtualizado = await WebServices.GetEncontro(EncontroAtual.ID);
-                Device.BeginInvokeOnMainThread(() => ExibirEncontro(encontroAtualizado));
-            });
+            MessagingCenter.Subscribe<RootPage>(this, AppConstants.MENSAGEM_ATUALIZAR_STATUS_ENCONTRO, (s) => AtualizarEncontro());
 
-            Appearing += (s, e) => Plugin.Analytics.CrossAnalytics.Current.TrackScreen("Status do Encontro");
+            // Back from a page it opened (details, where a guest may withdraw), the meetup is read again too.
+            Appearing += (s, e) =>
+            {
+                Plugin.Analytics.CrossAnalytics.Current.TrackScreen("Status do Encontro");
+                if (AbriuPagina)
+                    AtualizarEncontro();
+            };
+        }
+
+        async void AtualizarEncontro()
+        {
+            var encontroAtualizado = await WebServices.GetEncontro(EncontroAtual.ID);
+            Device.BeginInvokeOnMainThread(() => ExibirEncontro(encontroAtualizado));
         }
 
         void ExibirEncontro(Encontro encontro)
@@ -103,7 +112,10 @@ namespace PELLATRA.Views
         async void ExecutarAcao(object sender, EventArgs e)
         {
             if (ProximaPagina != null)
+            {
+                AbriuPagina = true;
                 await App.NavegacaoApp.PushAsync(ProximaPagina());
+            }
         }
     }
 }
