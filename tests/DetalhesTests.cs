@@ -31,8 +31,8 @@ namespace PELLATRA.Tests
 
             var tela = AbrirDetalhes();
             Assert.Contains("lbEnderecoLocal: Mesa - Cantina Bela Vista", tela);
-            Assert.Contains("ABRIR URI: geo:-23.56,-46.645?q=-23.56,-46.645(Cantina Bela Vista)", Executar("tap Navegar"));
-            Assert.Contains("ABRIR URI: https://m.uber.com/ul/?client_id=YOUR_UBER_CLIENT_ID&action=setPickup&pickup=my_location&dropoff[formatted_address]=Rua Treze de Maio, 700", Executar("tap Uber"));
+            Assert.Contains("ABRIR URI: geo:-23.56,-46.645?q=-23.56,-46.645(Cantina%20Bela%20Vista)", Executar("tap Navegar"));
+            Assert.Contains("ABRIR URI: https://m.uber.com/ul/?client_id=YOUR_UBER_CLIENT_ID&action=setPickup&pickup=my_location&dropoff[formatted_address]=Rua%20Treze%20de%20Maio%2C%20700&", Executar("tap Uber"));
 
             Executar("tap Compartilhar");
             Assert.Contains($"COMPARTILHAR: {Titulo} | Você foi convidado para o encontro: \"{Titulo}\"", Executar("tap Link"));

@@ -20,7 +20,7 @@ namespace PELLATRA.DataAccess
             {
                 using (var httpClient = new HttpClient())
                 {
-                    var url = $"{Servidor}/api/Usuario/GetEmailCadastrado?email={email}";
+                    var url = $"{Servidor}/api/Usuario/GetEmailCadastrado?email={Uri.EscapeDataString(email ?? string.Empty)}";
                     var respostaHttp = await httpClient.GetAsync(url);
 
                     if (respostaHttp.IsSuccessStatusCode)
@@ -38,7 +38,7 @@ namespace PELLATRA.DataAccess
 
         public static async Task<bool?> EnviarEsqueciMinhaSenha(string email)
         {
-            var retorno = await Get($"{Servidor}/api/Usuario/GetEnviarEsqueciMinhaSenha?email=" + email);
+            var retorno = await Get($"{Servidor}/api/Usuario/GetEnviarEsqueciMinhaSenha?email=" + Uri.EscapeDataString(email ?? string.Empty));
 
             if (string.IsNullOrWhiteSpace(retorno))
             {
@@ -153,7 +153,7 @@ namespace PELLATRA.DataAccess
             {
                 using (var httpClient = new HttpClient())
                 {
-                    var url = $"{Servidor}/api/Encontro/GetEstabelecimentosParaCriacao?textoBuscado={textoBuscado}&idUsuario={App.UsuarioLogado.ID}";
+                    var url = $"{Servidor}/api/Encontro/GetEstabelecimentosParaCriacao?textoBuscado={Uri.EscapeDataString(textoBuscado)}&idUsuario={App.UsuarioLogado.ID}";
                     var respostaHttp = await httpClient.GetAsync(url);
 
                     if (respostaHttp.IsSuccessStatusCode)
@@ -269,6 +269,7 @@ namespace PELLATRA.DataAccess
                 }
                 catch (Exception)
                 {
+                    sucesso = false;
                 }
             }
             return sucesso;

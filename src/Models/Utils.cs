@@ -64,7 +64,7 @@ namespace PELLATRA.Models
             uber = $"{uber}client_id=YOUR_UBER_CLIENT_ID";
             uber = $"{uber}&action=setPickup";
             uber = $"{uber}&pickup=my_location";
-            uber = $"{uber}&dropoff[formatted_address]={encontro.Estabelecimento.Logradouro}, {encontro.Estabelecimento.Numero}";
+            uber = $"{uber}&dropoff[formatted_address]={Uri.EscapeDataString($"{encontro.Estabelecimento.Logradouro}, {encontro.Estabelecimento.Numero}")}";
 
             uber = $"{uber}&dropoff[latitude]={encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")}";
             uber = $"{uber}&dropoff[longitude]={encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}";
@@ -84,11 +84,11 @@ namespace PELLATRA.Models
             string whatsapp = "whatsapp://send?text=";
             whatsapp += "Compareça em nosso evento: ";
             whatsapp += vbQuibra;
-            whatsapp += $"{encontro.Estabelecimento.Nome.Trim()} - {encontro.DataHorario.ToString("dd/MM")} - {encontro.DataHorario.ToString("HH:mm")}";
+            whatsapp += $"{Uri.EscapeDataString(encontro.Estabelecimento.Nome.Trim())} - {encontro.DataHorario.ToString("dd/MM")} - {encontro.DataHorario.ToString("HH:mm")}";
             whatsapp += vbQuibra;
             whatsapp += $"Endereço:";
             whatsapp += vbQuibra;
-            whatsapp += $"{encontro.Estabelecimento.Logradouro}, {encontro.Estabelecimento.Numero} - {encontro.Estabelecimento.Bairro} {encontro.Estabelecimento.Cidade}";
+            whatsapp += Uri.EscapeDataString($"{encontro.Estabelecimento.Logradouro}, {encontro.Estabelecimento.Numero} - {encontro.Estabelecimento.Bairro} {encontro.Estabelecimento.Cidade}");
             whatsapp += vbQuibra;
             whatsapp += $"Baixe o app:";
             whatsapp += vbQuibra;
@@ -104,11 +104,11 @@ namespace PELLATRA.Models
 
         public static string GeoLocationAndroid(Encontro encontro)
         {
-            return $"geo:{encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}?q={encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}({encontro.Estabelecimento.Nome})";
+            return $"geo:{encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}?q={encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}({Uri.EscapeDataString(encontro.Estabelecimento.Nome)})";
         }
         public static string GeoLocationIos(Encontro encontro)
         {
-            return $"https://www.google.com.br/maps/search/{encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}?q={encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}({encontro.Estabelecimento.Nome})";
+            return $"https://www.google.com.br/maps/search/{encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}?q={encontro.Estabelecimento.Latitude.ToString().Replace(",", ".")},{encontro.Estabelecimento.Longitude.ToString().Replace(",", ".")}({Uri.EscapeDataString(encontro.Estabelecimento.Nome)})";
         }
 
         #endregion
