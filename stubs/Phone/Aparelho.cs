@@ -52,7 +52,9 @@ namespace Telefone
             DependencyService.RegisterSingleton<PELLATRA.Dependencias.IShareService>(compartilhamento);
             Plugin.Share.CrossShare.Current = compartilhamento;
             Plugin.Geolocator.CrossGeolocator.Current = new Gps();
-            Plugin.Connectivity.CrossConnectivity.Current = new Conectividade();
+            var conectividade = new Conectividade();
+            Plugin.Connectivity.CrossConnectivity.Current = conectividade;
+            System.Net.Http.HttpClient.DefaultProxy = conectividade;
             Plugin.Analytics.CrossAnalytics.Current = new Analise(Escrever);
 
             SessaoFacebook.TokenDaConta = Environment.GetEnvironmentVariable("PHONE_FACEBOOK_TOKEN");

@@ -1,5 +1,6 @@
 // Stand-ins for the device SDKs a phone head hands the app: the Facebook SDK session, the share
-// sheet, the GPS, connectivity and analytics. Each prints what a user would see happen.
+// sheet, the GPS, connectivity (offline, requests fail too) and analytics. Each prints what a
+// user would see happen.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -60,11 +61,32 @@ namespace Telefone
         }
     }
 
-    public class Conectividade : IConnectivity
+    /// <summary>
+    /// The connection. It is also the phone's proxy (HttpClient.DefaultProxy): offline, every
+    /// request goes to a closed port on this machine and fails, as it would with no network.
+    /// </summary>
+    public class Conectividade : IConnectivity, System.Net.IWebProxy
     {
+        static readonly Uri PortaFechada = AcharPortaFechada();
+
         public static bool Conectado { get; set; } = true;
 
         public bool IsConnected => Conectado;
+
+        public System.Net.ICredentials Credentials { get; set; }
+
+        public Uri GetProxy(Uri destino) => PortaFechada;
+
+        public bool IsBypassed(Uri destino) => Conectado;
+
+        static Uri AcharPortaFechada()
+        {
+            var ouvinte = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            ouvinte.Start();
+            var porta = ((System.Net.IPEndPoint)ouvinte.LocalEndpoint).Port;
+            ouvinte.Stop();
+            return new Uri("http://127.0.0.1:" + porta);
+        }
     }
 
     class Analise : IAnalytics
