@@ -18,6 +18,13 @@ namespace PELLATRA
         public static readonly string HOST_FACEBOOK = System.Environment.GetEnvironmentVariable("PELLATRA_FACEBOOK_HOST") ?? "https://graph.facebook.com";
         public static readonly string HOST_GOOGLE_MAPS = System.Environment.GetEnvironmentVariable("PELLATRA_MAPS_HOST") ?? "https://maps.googleapis.com";
 
+        /// <summary>
+        /// The store review's login and password, read from the environment; unset, there is no
+        /// review login.
+        /// </summary>
+        public static readonly string LOGIN_REVISAO = System.Environment.GetEnvironmentVariable("PELLATRA_REVIEW_LOGIN");
+        public static readonly string SENHA_REVISAO = System.Environment.GetEnvironmentVariable("PELLATRA_REVIEW_PASSWORD");
+
         public static readonly string APP_NAME = "NormeTia";
         /// <summary>
         /// Voting window length in minutes; 3 means a vote stays open for 180 seconds.

@@ -41,6 +41,8 @@ namespace PELLATRA.Tests
             Assert.Contains("Informe seu login e senha para continuar.", Executar("tap btLogar"));
             Executar("type etLogin " + email, "type etSenha errada");
             Assert.Contains("Falha no acesso. Verifique os seus dados e tente novamente.", Executar("tap btLogar"));
+            // No review login is set, so its former built-in credentials are a wrong login too.
+            Assert.DoesNotContain("ALERTA", Executar("type etLogin apple", "type etSenha review_password_placeholder", "tap btLogar"));
         }
 
         [Fact]

@@ -114,7 +114,7 @@ namespace PELLATRA.Views
             }
 
             //Pra passar na análise da Apple
-            if (etLogin.Text?.ToLower() == "apple" && etSenha.Text?.ToLower() == "review_password_placeholder")
+            if (AppConstants.LOGIN_REVISAO != null && etLogin.Text?.ToLower() == AppConstants.LOGIN_REVISAO && etSenha.Text?.ToLower() == AppConstants.SENHA_REVISAO)
             {
                 var token = await WebServices.GetTokenUsuarioSalvo();
                 await Navigation.PopPopupAsync(true);
