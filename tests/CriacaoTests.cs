@@ -54,7 +54,11 @@ namespace PELLATRA.Tests
 
             Executar("back", "tap btAlterarEndereco");
             Assert.Contains("btAvancar: [PROSSEGUIR] (desativado)", Telefone.Tela());
-            Executar("tap Buscar endereço de saída", "type etBuscaEndereco Rua Frei Caneca 1000");
+            // A lookup that fails offline lets the next one run.
+            global::Telefone.Conectividade.Conectado = false;
+            Executar("tap Buscar endereço de saída", "type etBuscaEndereco Rua Frei Caneca 999", "wait 4");
+            global::Telefone.Conectividade.Conectado = true;
+            Executar("type etBuscaEndereco Rua Frei Caneca 1000");
             Aguardar("lbEnderecoSugerido: Rua Frei Caneca, 1000");
             Assert.Contains("lbLocalizacaoInformada: Rua Frei Caneca, 1000", Executar("tap btConfirmar"));
             Assert.Contains("ResumoConfirmacaoEncontroPage", Executar("tap PROSSEGUIR"));
@@ -91,13 +95,21 @@ namespace PELLATRA.Tests
 
             Assert.Contains("lbErroBuscaPorNome: Preencha o nome do local", Executar("tap btBuscar"));
             global::Telefone.Gps.Posicao = null;
-            Executar("type etBuscaNomeLocal Cantina", "tap btBuscar");
+            global::Telefone.Conectividade.Conectado = false;
+            Assert.Contains("ALERTA: Falha | Houve um problema ao buscar o local.", Executar("type etBuscaNomeLocal Cantina", "tap btBuscar"));
+            Assert.Contains("=== NavigationPage > DefinicaoLocalEncontroPage", Executar("answer OK"));
+            global::Telefone.Conectividade.Conectado = true;
+            Executar("tap btBuscar");
             Aguardar("Cantina Bela Vista, Rua Treze de Maio");
             Executar("select lvResultadosEndereco 0", "tap Confirmar");
             Assert.Contains("lbLocalSelecionado: Cantina Bela Vista", Telefone.Tela());
             Assert.Contains("lbErroNomeDoLocal: Forneça mais informações", Executar("tap btAvancar"));
 
-            var resumo = Executar("type etNomeDoLocal Mesa dos fundos", "tap btAvancar");
+            global::Telefone.Conectividade.Conectado = false;
+            Assert.Contains("ALERTA: Falha | Houve um problema ao carregar os dados do local.", Executar("type etNomeDoLocal Mesa dos fundos", "tap btAvancar"));
+            Assert.Contains("=== NavigationPage > DefinicaoLocalEncontroPage", Executar("answer OK"));
+            global::Telefone.Conectividade.Conectado = true;
+            var resumo = Executar("tap btAvancar");
             Assert.Contains("lbEnderecoLocalEncontro: Endereço: Rua Treze de Maio, 700", resumo);
             Executar("tap btConfirmar");
             Aguardar("SelecaoConvidadosFacebookPage");

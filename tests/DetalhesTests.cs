@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Xunit;
 
 namespace PELLATRA.Tests
@@ -60,9 +59,9 @@ namespace PELLATRA.Tests
         }
 
         [Fact]
-        public void DesistenciaDoConvidadoAvisaOOrganizadorDepoisDoEncontroEOConviteEReenviado()
+        public void DesistenciaDoConvidadoAvisaOOrganizadorAntesDoEncontroEOConviteEReenviado()
         {
-            var quando = DateTime.Now.AddSeconds(40);
+            var quando = DateTime.Now.AddDays(1);
             var ana = UsuarioDe("token-ana", "Ana Souza");
             var carla = UsuarioDe("token-carla", "Carla Dias");
             Servidor.CriarEncontro(carla, Titulo, quando, "lugar-cafe-grao", "1001");
@@ -80,8 +79,6 @@ namespace PELLATRA.Tests
             Aguardar("=== NavigationPage > StatusEncontroPage");
             Aguardar("imRecusado");
 
-            while (DateTime.Now <= quando)
-                Thread.Sleep(500);
             EntrarComFacebook("token-carla", "Carla Dias");
             AbrirDetalhes();
             Aguardar("ALERTA: Desistências do Encontro | Os seguintes amigos cancelaram a presença nesse encontro: Ana Souza.");
@@ -100,7 +97,7 @@ namespace PELLATRA.Tests
             var ana = UsuarioDe("token-ana", "Ana Souza");
             var bruno = UsuarioDe("token-bruno", "Bruno Lima");
             var carla = UsuarioDe("token-carla", "Carla Dias");
-            var quando = DateTime.Now.AddSeconds(5);
+            var quando = DateTime.Now.AddDays(1);
             var id = Servidor.CriarEncontro(carla, Titulo, quando, null, "1001", "1002");
             foreach (var convidado in new[] { ana, bruno })
                 Servidor.Get($"/api/Encontro/GetAtualizarPresencaConvidado?idUsuario={convidado}&idEncontro={id}&comparecera=True&cep=&latitude=-23.55&longitude=-46.65");
@@ -108,8 +105,6 @@ namespace PELLATRA.Tests
             foreach (var convidado in new[] { ana, bruno })
                 Servidor.Post($"/api/Encontro/PostVotoEstabelecimentoEncontro?idEncontro={id}&idUsuario={convidado}", "{\"Id\":\"lugar-bar-esquina\"}");
             Servidor.Get($"/api/Encontro/GetAtualizarPresencaConvidado?idUsuario={ana}&idEncontro={id}&comparecera=False");
-            while (DateTime.Now <= quando)
-                Thread.Sleep(200);
 
             Reabrir();
             AbrirDetalhes();

@@ -93,5 +93,25 @@ namespace PELLATRA.Tests
             Assert.Contains("lbEnderecoLocal: Bar da Esquina", detalhes);
             Aguardar("wvMapa: HTML");
         }
+
+        [Fact]
+        public void SemRedeAVotacaoAvisaQueNaoHaEstabelecimentosEOVotoFalhaNaPagina()
+        {
+            EntrarComFacebook("token-bruno", "Bruno Lima");
+            var bruno = App.UsuarioLogado.ID;
+            EntrarComFacebook("token-ana", "Ana Souza");
+            var id = Servidor.CriarEncontro(App.UsuarioLogado.ID, Titulo, DateTime.Now.AddDays(1), null, "1002");
+            Servidor.Get($"/api/Encontro/GetAtualizarPresencaConvidado?idUsuario={bruno}&idEncontro={id}&comparecera=True&cep=&latitude=-23.55&longitude=-46.65");
+            Servidor.Post($"/api/Encontro/PostEstabelecimentosVotacaoEncontro?idEncontro={id}&dataLimiteRespostaConvidado={Uri.EscapeDataString(DateTime.Now.AddHours(20).ToString("yyyy-MM-dd HH:mm:ss"))}", "[{\"place_id\":\"lugar-bar-esquina\"}]");
+
+            Assert.Contains("btAcao: [VOTAR]", AbrirEncontro("token-bruno", "Bruno Lima"));
+            global::Telefone.Conectividade.Conectado = false;
+            Executar("tap btAcao");
+            Aguardar("Nenhum estabelecimento disponível no momento.");
+            Executar("tap ENVIAR");
+            var tela = Aguardar("ALERTA: Falha | Falha ao selecionar o estabelecimentos.");
+            Assert.Contains("=== NavigationPage > VotacaoEstabelecimentosPage", tela);
+            Assert.DoesNotContain("ERRO:", tela);
+        }
     }
 }

@@ -18,6 +18,11 @@ namespace PELLATRA.Tests
             tela = Aguardar(titulo.ToUpper());
             Assert.Contains("imFotoUsuario: " + Servidor.Url + "/1004/picture", tela);
             Assert.DoesNotContain(velho.ToUpper(), tela);
+            // Offline, the reload fails and the tap opens the list's copy.
+            global::Telefone.Conectividade.Conectado = false;
+            Assert.Contains("DetalhesEncontroPage", Executar("tap " + titulo.ToUpper()));
+            global::Telefone.Conectividade.Conectado = true;
+            Executar("back");
 
             Assert.Contains("Não sabe onde marcar", Executar("tap btConvidarAmigos"));
 

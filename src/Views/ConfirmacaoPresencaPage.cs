@@ -55,9 +55,10 @@ namespace PELLATRA.Views {
 
         protected override void OnDisappearing()
         {
-            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage>(this, "EnderecoSaidaInformado");
-            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.CepPopupPage>(this, "CepSaidaInformado");
-            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, "CepSaidaInformado");
+            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, "EnderecoSaidaInformado");
+            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.CepPopupPage, string>(this, "CepSaidaInformado");
+            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, "LocalSaidaAlterado");
+            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView, Plugin.Geolocator.Abstractions.Position>(this, "LocalizacaoAlterada");
             base.OnDisappearing();
         }
 

@@ -32,8 +32,6 @@ namespace PELLATRA.Views
 
             ControlarSelecaoEstabelecimento();
 
-            RegistrarListenersLocalizacaoDeSaida();
-
             swDefinicaoLocalEncontro.Toggled += (s, e) =>
             {
                 lbPontoMedio.FontAttributes = FontAttributes.None;
@@ -59,9 +57,9 @@ namespace PELLATRA.Views
                     frCategoriaEstabelecimento.IsVisible = true;
                     frLocal.IsVisible = true;
 
-                    // Midpoint mode blocks advancing until a start location arrives through one of
-                    // the message handlers.
-                    btAvancar.IsEnabled = false;
+                    // Midpoint mode blocks advancing until a start location is set, by one of the
+                    // message handlers or before the switch was turned on.
+                    btAvancar.IsEnabled = LocalizacaoUsuario != null || !string.IsNullOrEmpty(CepDeSaida);
                 }
             };
 
@@ -103,19 +101,21 @@ namespace PELLATRA.Views
 
         /// <summary>
         /// The subscriptions made in RegistrarListenersLocalizacaoDeSaida are removed here when the
-        /// page leaves the screen.
+        /// page leaves the screen, and made again in OnAppearing when it comes back.
         /// </summary>
         protected override void OnDisappearing()
         {
-            MessagingCenter.Unsubscribe<BuscaDeEnderecoPopupPage>(this, "EnderecoSaidaInformado");
-            MessagingCenter.Unsubscribe<CepPopupPage>(this, "CepSaidaInformado");
-            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView>(this, "CepSaidaInformado");
+            MessagingCenter.Unsubscribe<BuscaDeEnderecoPopupPage, GeocodingResultContract>(this, "EnderecoSaidaInformado");
+            MessagingCenter.Unsubscribe<CepPopupPage, string>(this, "CepSaidaInformado");
+            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView>(this, "LocalSaidaAlterado");
+            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView, Position>(this, "LocalizacaoAlterada");
 
             base.OnDisappearing();
         }
 
         protected override void OnAppearing()
         {
+            RegistrarListenersLocalizacaoDeSaida();
             base.OnAppearing();
         }
 

@@ -132,6 +132,10 @@ namespace PELLATRA.Views
 
             await App.NavegacaoApp.PushPopupAsync(new LoadingPopupPage());
 
+            // A failed request (no connection, an HTTP error) closes the loading popup and tells
+            // the user, who can search again.
+            try
+            {
             await Task.Run(async () =>
             {
                 using (HttpClient client = new HttpClient())
@@ -170,6 +174,12 @@ namespace PELLATRA.Views
                     });
                 }
             });
+            }
+            catch (Exception)
+            {
+                await App.NavegacaoApp.PopPopupAsync();
+                await DisplayAlert("Falha", "Houve um problema ao buscar o local. Tente novamente mais tarde.", "OK");
+            }
         }
 
         /// <summary>
@@ -188,6 +198,8 @@ namespace PELLATRA.Views
 
             await App.NavegacaoApp.PushPopupAsync(new LoadingPopupPage());
 
+            try
+            {
             using (HttpClient client = new HttpClient())
             {
                 var query = $@"{AppConstants.HOST_GOOGLE_MAPS}/maps/api/place/details/json?placeid={LocalSelecionado.place_id}&key={AppConstants.API_KEY_MAPS}";
@@ -210,6 +222,12 @@ namespace PELLATRA.Views
                     await App.NavegacaoApp.PushAsync(new ResumoConfirmacaoEncontroPage(EncontroEmCriacao));
                 }
 
+            }
+            }
+            catch (Exception)
+            {
+                // A failed request (no connection, an HTTP error) is told as a null result is.
+                await DisplayAlert("Falha", "Houve um problema ao carregar os dados do local. Tente novamente mais tarde.", "OK");
             }
 
             await App.NavegacaoApp.PopPopupAsync();

@@ -190,9 +190,9 @@ namespace PELLATRA.Views
 
             if (isOrganizador)
             {
-                // The second argument is the total number of invitees, not the confirmed count.
-                // The callee subtracts the withdrawals from it.
-                VerificarAtualizacaoLocalDoEvento(amigosQueDesistiram, encontro.EncontroUsuario.Count);
+                // The second argument counts the guests who accepted, withdrawals included. The
+                // callee subtracts the withdrawals from it.
+                VerificarAtualizacaoLocalDoEvento(amigosQueDesistiram, quantidadeConvidadosConfirmados + amigosQueDesistiram.Count);
             }
         }
 
@@ -219,8 +219,8 @@ namespace PELLATRA.Views
 
         private void VerificarAtualizacaoLocalDoEvento(List<Usuario> amigosQueDesistiram, int quantidadeConvidadosConfirmados)
         {
-            // Only meetings whose time has already arrived go on to the withdrawal prompt.
-            if (EncontroAtual.DataHorario > DateTime.Now)
+            // Only meetings still to come go on to the withdrawal prompt.
+            if (EncontroAtual.DataHorario < DateTime.Now)
             {
                 return;
             }
@@ -230,9 +230,9 @@ namespace PELLATRA.Views
             Task.Delay(2000).ContinueWith(s =>
             {
                 int numAmigosQueDesistiram = amigosQueDesistiram.Count;
-                // This is the total number of invitees minus those who withdrew. For example, 5
-                // invitees with 2 withdrawals gives 3. The prompt offering to restart voting needs
-                // this to be above zero.
+                // This is the guests who accepted minus those who withdrew. For example, 5
+                // acceptances with 2 withdrawals gives 3. The prompt offering to restart voting
+                // needs this to be above zero.
                 int quantidadeConfirmados = quantidadeConvidadosConfirmados - numAmigosQueDesistiram;
 
                 if (numAmigosQueDesistiram == 0)

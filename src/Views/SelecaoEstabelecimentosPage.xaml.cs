@@ -85,6 +85,7 @@ namespace PELLATRA.Views
                 {
                     svResultados.IsVisible = false;
                     slNenhumResultadoDisponivel.IsVisible = true;
+                    slNenhumResultadoDisponivel.Children.Clear();
                     slNenhumResultadoDisponivel.Children.Add(new Label
                     {
                         HorizontalTextAlignment = TextAlignment.Center,
@@ -99,6 +100,7 @@ namespace PELLATRA.Views
                 }
                 else
                 {
+                    slNenhumResultadoDisponivel.IsVisible = false;
                     grProsseguir.IsVisible = true;
                     var itemSelecionado = new TapGestureRecognizer();
                     itemSelecionado.Tapped += (s, e) =>

@@ -25,8 +25,9 @@ namespace PELLATRA.Views
             Title = "Estabelecimentos";
             EncontroAtual = encontro;
 
-            // Loading runs off the constructor, so the page opens at once with the loader showing.
-            Task.Run(() =>
+            // Loading runs after the constructor, on the main thread, so the page opens at once with
+            // the loader showing.
+            Device.BeginInvokeOnMainThread(() =>
             {
                 CarregarEstabelecimentos(EncontroAtual);
             });
@@ -58,6 +59,8 @@ namespace PELLATRA.Views
                     FontAttributes = FontAttributes.Bold,
                     FontSize = 18
                 });
+                loaderEstabelecimentos.IsVisible = loaderEstabelecimentos.IsRunning = false;
+                slEstabelecimentos.IsVisible = true;
 
                 return;
             }
@@ -90,8 +93,7 @@ namespace PELLATRA.Views
                 }
             };
 
-            // The load was started from Task.Run, so the loader and the venue list are updated on
-            // the main thread.
+            // The loader and the venue list are updated on the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {
                 loaderEstabelecimentos.IsVisible = loaderEstabelecimentos.IsRunning = false;
@@ -109,7 +111,7 @@ namespace PELLATRA.Views
         {
             // The selected id is compared with each venue's Nome. FirstOrDefault yields null when
             // nothing matches.
-            var estabelecimento = EncontroServidor.EncontroEstabelecimento.Where(es => IdEstabelecimentoSelecionado == es.Estabelecimento.Nome).FirstOrDefault();
+            var estabelecimento = EncontroServidor.EncontroEstabelecimento?.Where(es => IdEstabelecimentoSelecionado == es.Estabelecimento.Nome).FirstOrDefault();
 
             var enviarRetorno = await WebServices.PostVotoEstabelecimentoEncontro(EncontroAtual.ID, App.UsuarioLogado.ID, estabelecimento);
 
@@ -124,8 +126,6 @@ namespace PELLATRA.Views
                     await DisplayAlert("Falha", "Falha ao selecionar o estabelecimentos. Por favor, tente novamente mais tarde.", "OK");
                 });
             }
-
-            await App.NavegacaoApp.PopAsync();
         }
     }
 }

@@ -61,7 +61,10 @@ namespace PELLATRA.Views.ContentViews
                 await Navigation.PushPopupAsync(new LoadingPopupPage());
                 // Reassigning the captured meeting makes later taps reload by the refreshed ID and
                 // route on current server state.
-                encontro = await WebServices.GetEncontro(encontro.ID);
+                // A failed reload gives an empty meeting; the list's copy is kept then.
+                var recarregado = await WebServices.GetEncontro(encontro.ID);
+                if (recarregado.ID == encontro.ID)
+                    encontro = recarregado;
                 await Navigation.PopPopupAsync();
 
                 // Invitees still owing a presence answer always get the status screen; otherwise
@@ -69,7 +72,7 @@ namespace PELLATRA.Views.ContentViews
                 if (!encontro.EstaAguardandoConfirmacaoPresenca)
                 {
                     // página com os detalhes do encontro
-                    if (encontro.Status == "Confirmacao" || encontro.Status == "Cancelado")
+                    if (encontro.Status.Trim() == "Confirmacao" || encontro.Status.Trim() == "Cancelado")
                         await App.NavegacaoApp.PushAsync(new DetalhesEncontroPage(encontro));
 
                     else

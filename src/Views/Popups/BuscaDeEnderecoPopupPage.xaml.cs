@@ -83,6 +83,10 @@ namespace PELLATRA.Views.Popups
 
                     Task.Run(async () =>
                     {
+                        // A failed lookup (no connection, an HTTP error) is treated as one that
+                        // found nothing.
+                        try
+                        {
                         using (var httpClient = new HttpClient())
                         {
                             string resultado = await httpClient.GetStringAsync(string.Format(@"{2}/maps/api/geocode/json?address={0}&key={1}", EnderecoDigitado, AppConstants.API_KEY_MAPS, AppConstants.HOST_GOOGLE_MAPS));
@@ -112,6 +116,11 @@ namespace PELLATRA.Views.Popups
                                 this.btConfirmar.BackgroundColor = Color.FromHex("#fcde00");
                             });
 
+                            BuscandoEndereco = false;
+                        }
+                        }
+                        catch (Exception)
+                        {
                             BuscandoEndereco = false;
                         }
                     });

@@ -19,8 +19,8 @@ namespace PELLATRA.Views.Popups
 			Title = "CEP";
 
 			// Enabling needs more than 8 characters plus a \d{5}-\d{2} match, so "12345-678"
-			// qualifies. A non-matching input only shows the error label; the button stays as it
-			// was.
+			// qualifies and hides the error label. A non-matching input shows the error label and
+			// disables the button.
 			etCEP.TextChanged += (sender, e) => {
 						if (e.NewTextValue.Length > 8)
 						{
@@ -28,11 +28,16 @@ namespace PELLATRA.Views.Popups
 							var m = Regex.Match(e.NewTextValue, pattern);
 							if (m.Success)
 							{ 
+								lbErroCEP.IsVisible = false;
 								btConfirmar.IsEnabled = true;
 								btConfirmar.BackgroundColor = Color.FromHex("#fcde00");
 							}
 							else
+							{
 								lbErroCEP.IsVisible = true;
+								btConfirmar.IsEnabled = false;
+								btConfirmar.BackgroundColor = Color.Gray;
+							}
 						}
 						else
 						{ 
