@@ -150,8 +150,8 @@ namespace PELLATRA.Views
 
                 if (_usuario == null)
                 {
-                    Device.BeginInvokeOnMainThread(() => {
-                        this.DisplayAlert("Falha ao conectar com o servidor", "Por favor, tente novamente mais tarde.", "OK");
+                    Device.BeginInvokeOnMainThread(async () => {
+                        await this.DisplayAlert("Falha ao conectar com o servidor", "Por favor, tente novamente mais tarde.", "OK");
 
                         Application.Current.MainPage = new LoginPage();
                     });
