@@ -25,6 +25,10 @@ namespace PELLATRA.Tests
             Assert.Contains("btAvancar: [PROSSEGUIR] (desativado)", Telefone.Tela());
 
             Assert.Contains("Utilizando sua localização atual", Executar("tap Usar minha localização atual"));
+            global::Telefone.Conectividade.Conectado = false;
+            Assert.Contains("ALERTA: Falha | Houve um problema ao salvar o ponto de partida.", Executar("tap PROSSEGUIR"));
+            Assert.Contains("=== NavigationPage > CriarEncontroPage", Executar("answer OK"));
+            global::Telefone.Conectividade.Conectado = true;
             var resumo = Executar("tap PROSSEGUIR");
             Assert.Contains("ResumoConfirmacaoEncontroPage", resumo);
             Assert.Contains("lbTitulo: " + titulo, resumo);

@@ -195,11 +195,18 @@ namespace PELLATRA.Views
                 // the post throws, the pop below is never reached.
                 await Navigation.PushPopupAsync(new LoadingPopupPage());
 
-                await WebServices.PostLocalizacaoUsuario(usuario);
+                var usuarioSalvo = await WebServices.PostLocalizacaoUsuario(usuario);
                 // The user ID is read only after the location post has completed.
                 EncontroAtual.UsuarioID = usuario.ID;
 
                 await Navigation.PopPopupAsync();
+
+                // A failed post keeps the organiser here, to try again.
+                if (usuarioSalvo == null)
+                {
+                    await DisplayAlert("Falha", "Houve um problema ao salvar o ponto de partida. Tente novamente mais tarde.", "OK");
+                    return;
+                }
 
                 // A midpoint meetup goes straight to the summary. A fixed-place meetup goes on to
                 // choosing the place.
