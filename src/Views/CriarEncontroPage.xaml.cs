@@ -201,8 +201,9 @@ namespace PELLATRA.Views
 
                 await Navigation.PopPopupAsync();
 
-                // A failed post keeps the organiser here, to try again.
-                if (usuarioSalvo == null)
+                // A midpoint meetup needs the start point saved: a failed post keeps the organiser
+                // here, to try again.
+                if (usuarioSalvo == null && EncontroNoPontoMedio)
                 {
                     await DisplayAlert("Falha", "Houve um problema ao salvar o ponto de partida. Tente novamente mais tarde.", "OK");
                     return;
