@@ -238,10 +238,10 @@ namespace PELLATRA
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var sender = await Application.Current.MainPage.DisplayAlert(chaveTitulo.Valor, chaveMensagem.Valor + " - Deseja visualizar agora?", "Sim", "Não");
+                    var visualizarAgora = await Application.Current.MainPage.DisplayAlert(chaveTitulo.Valor, chaveMensagem.Valor + " - Deseja visualizar agora?", "Sim", "Não");
 
                     // DisplayAlert returns true when "Sim" is chosen.
-                    if (sender)
+                    if (visualizarAgora)
                     {
                         //Volta para a homepage da aplicacao
                         await NavegacaoApp.PopToRootAsync();

@@ -25,8 +25,8 @@ namespace PELLATRA.DataAccess
 
                     if (respostaHttp.IsSuccessStatusCode)
                     {
-                        var J = await respostaHttp.Content.ReadAsStringAsync();
-                        return Convert.ToBoolean(J);
+                        var conteudo = await respostaHttp.Content.ReadAsStringAsync();
+                        return Convert.ToBoolean(conteudo);
                     }
                 }
             }

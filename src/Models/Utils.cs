@@ -80,20 +80,20 @@ namespace PELLATRA.Models
         static string AndroidLink = "https://app.encontros.example/android";
         public static string Whatsapp(Encontro encontro)
         {
-            string vbQuibra = "%0A";
+            string vbQuebra = "%0A";
             string whatsapp = "whatsapp://send?text=";
             whatsapp += "Compareça em nosso evento: ";
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += $"{Uri.EscapeDataString(encontro.Estabelecimento.Nome.Trim())} - {encontro.DataHorario.ToString("dd/MM")} - {encontro.DataHorario.ToString("HH:mm")}";
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += $"Endereço:";
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += Uri.EscapeDataString($"{encontro.Estabelecimento.Logradouro}, {encontro.Estabelecimento.Numero} - {encontro.Estabelecimento.Bairro} {encontro.Estabelecimento.Cidade}");
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += $"Baixe o app:";
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += $"Link: Android - {AndroidLink} / iOS - {AppLink}";
-            whatsapp += vbQuibra;
+            whatsapp += vbQuebra;
             whatsapp += $" para participar do próximo Encontro";
             return whatsapp;
         }

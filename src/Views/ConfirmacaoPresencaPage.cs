@@ -119,7 +119,7 @@ namespace PELLATRA.Views {
             }
         }
 
-        private void ReceberLocalizacaoInformada(Views.ContentViews.SelecaoDeLocalContentView snder, Plugin.Geolocator.Abstractions.Position localizacao)
+        private void ReceberLocalizacaoInformada(Views.ContentViews.SelecaoDeLocalContentView sender, Plugin.Geolocator.Abstractions.Position localizacao)
         {
             this.LocalizacaoUsuario = localizacao;
             this.CepDeSaida = null;

@@ -226,7 +226,7 @@ namespace PELLATRA.Views
         /// This is a location picked in SelecaoDeLocalContentView. Clearing the CEP makes the
         /// coordinates the start source.
         /// </summary>
-        void ReceberLocalizacaoInformada(SelecaoDeLocalContentView snder, Position localizacao)
+        void ReceberLocalizacaoInformada(SelecaoDeLocalContentView sender, Position localizacao)
         {
             LocalizacaoUsuario = localizacao;
             CepDeSaida = null;

@@ -94,15 +94,15 @@ namespace PELLATRA.Views
 
         private string ExtractAccessTokenFromUrl(string url)
         {
-            var pattern1 = "access_token";
-            var pattern2 = "&expires_in=";
+            var accessTokenPattern = "access_token";
+            var expiresInPattern = "&expires_in=";
 
-            if (url.Contains(pattern1) && url.Contains(pattern2))
+            if (url.Contains(accessTokenPattern) && url.Contains(expiresInPattern))
             {
                 // The 13 skips the text "access_token=" itself; for
                 // "...#access_token=ABC&expires_in=60" the token is "ABC".
                 var _startIndex = url.IndexOf("access_token=") + 13;
-                var _endIndex = url.IndexOf(pattern2);
+                var _endIndex = url.IndexOf(expiresInPattern);
 
                 return url.Substring(_startIndex, _endIndex - _startIndex);
             }

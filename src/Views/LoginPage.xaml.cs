@@ -25,7 +25,7 @@ namespace PELLATRA.Views
             InitializeComponent();
             btLogar.Clicked += BtLogar_Clicked;
 
-            var facebookservice = new CustomControls.FacebookLoginButton();
+            var botaoFacebook = new CustomControls.FacebookLoginButton();
             var tokenUsuario = DependencyService.Get<IFacebookLoginServices>().ObterTokenAcesso();
 
             if (!string.IsNullOrWhiteSpace(tokenUsuario))
@@ -61,13 +61,13 @@ namespace PELLATRA.Views
                 return;
             }
 
-            var filtro = facebookServices.ConverterPerfilFacebookParaUsuarioLocal(perfil, token);
-            filtro.DataCadastro = DateTime.Now;
-            filtro.Ativo = true;
+            var usuarioFacebook = facebookServices.ConverterPerfilFacebookParaUsuarioLocal(perfil, token);
+            usuarioFacebook.DataCadastro = DateTime.Now;
+            usuarioFacebook.Ativo = true;
 
 
 
-            var usuario = await WebServices.PostUsuario(filtro, null);
+            var usuario = await WebServices.PostUsuario(usuarioFacebook, null);
 
             if (usuario == null)
             {

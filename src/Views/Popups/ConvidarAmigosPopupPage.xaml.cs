@@ -40,13 +40,13 @@ namespace PELLATRA.Views.Popups
         {
             // The link carries the meetup ID as Base64 of its UTF-8 text, so whatever reads the
             // "chave" parameter must decode it the same way.
-            string id = Convert.ToBase64String(Encoding.UTF8.GetBytes(EncontroAtual.ID.ToString()));
+            string chave = Convert.ToBase64String(Encoding.UTF8.GetBytes(EncontroAtual.ID.ToString()));
 
             await CrossShare.Current.Share(new ShareMessage
             {
                 Title = EncontroAtual.Nome,
                 Text = "Você foi convidado para o encontro: \"" + EncontroAtual.Nome + "\". Acesse agora mesmo e confirme sua presença!",
-                Url = "https://confirmacao.example/Encontro/Detalhe?chave=" + id
+                Url = "https://confirmacao.example/Encontro/Detalhe?chave=" + chave
             });
 
             // Closes every open popup, not just this one, once the share sheet returns.
