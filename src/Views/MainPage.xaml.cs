@@ -49,7 +49,7 @@ namespace PELLATRA.Views
                 var _locator = CrossGeolocator.Current;
                 _locator.DesiredAccuracy = 100;
 
-                var _position = await _locator.GetPositionAsync(TimeSpan.FromSeconds(10), null, false);
+                await _locator.GetPositionAsync(TimeSpan.FromSeconds(10), null, false);
             });
         }
 
@@ -145,8 +145,7 @@ namespace PELLATRA.Views
 
                 // Re-posts the refreshed profile so the backend stays in sync. The stored user is
                 // replaced only if the post succeeds.
-                Usuario _usuarioRemoto = await WebServices.PostUsuario(_usuario);
-                _usuario = _usuarioRemoto;
+                _usuario = await WebServices.PostUsuario(_usuario);
 
                 if (_usuario == null)
                 {

@@ -42,7 +42,7 @@ namespace PELLATRA.Views
 			tapGestureSelecionarAmigo.Tapped += (s, e) => {
 				// One recognizer is shared by all friend views, so the tapped view and its id come
 				// from the sender.
-				var id = ((Element)(s as View)).ClassId;
+				var id = (s as View).ClassId;
 				if(idsAmigosSelecionados.Contains(id)){
 					idsAmigosSelecionados.Remove(id);
 					(s as View).BackgroundColor = Color.FromHex("F5F5F5");

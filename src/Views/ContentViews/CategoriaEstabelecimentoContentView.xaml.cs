@@ -14,8 +14,6 @@ namespace PELLATRA.Views.ContentViews
 		{
 			InitializeComponent ();
 
-			string idCategoria = categoriaEstabelecimento.ID;
-
             // XAML bindings for ClassId, icon and name all resolve against this category.
             BindingContext = categoriaEstabelecimento;
 		}

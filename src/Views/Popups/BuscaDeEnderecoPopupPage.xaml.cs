@@ -41,11 +41,8 @@ namespace PELLATRA.Views.Popups
             // searching but the last suggestion stays on screen.
             if(query?.Length > 10)
             {
-                using (var httpClient = new HttpClient())
-                {
-                    this.PossuiEnderecoDigitado = true;
-                    this.EnderecoDigitado = Query;
-                }
+                this.PossuiEnderecoDigitado = true;
+                this.EnderecoDigitado = Query;
             }else
             {
                 PossuiEnderecoDigitado = false;
@@ -140,9 +137,6 @@ namespace PELLATRA.Views.Popups
 
         async void Confirmar(object sender, EventArgs e)
         {
-            var latitudeEndereco = ResultadoEnderecoEncontrado.geometry.location.lat;
-            var longitudeEndereco = ResultadoEnderecoEncontrado.geometry.location.lng;
-
             MessagingCenter.Send(this, "EnderecoSaidaInformado", ResultadoEnderecoEncontrado);
 
             await App.NavegacaoApp.PopPopupAsync(true);

@@ -1,6 +1,7 @@
 using PELLATRA.Models;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
+using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Text;
@@ -33,7 +34,7 @@ namespace PELLATRA.Views.Popups
 
         async void Fechar(object sender, EventArgs e)
         {
-            await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(App.NavegacaoApp);
+            await App.NavegacaoApp.PopPopupAsync();
         }
 
         async void ConvidarExterno(object sender, EventArgs e)
@@ -50,14 +51,14 @@ namespace PELLATRA.Views.Popups
             });
 
             // Closes every open popup, not just this one, once the share sheet returns.
-            await Rg.Plugins.Popup.Extensions.NavigationExtension.PopAllPopupAsync(App.NavegacaoApp);
+            await App.NavegacaoApp.PopAllPopupAsync();
         }
 
         async void ConvidarFacebook(object sender, EventArgs e)
         {
             // This popup is closed before the friends page is pushed, so the new page is not left
             // under it.
-            await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(App.NavegacaoApp);
+            await App.NavegacaoApp.PopPopupAsync();
             await App.NavegacaoApp.PushAsync(new DetalhesEncontro.AcrescentarConvidadosPage(EncontroAtual));
         }
 
