@@ -20,7 +20,7 @@ namespace PELLATRA.Models
             {
                 Title = encontro.Nome,
                 Text = "Você foi convidado para o encontro: \"" + encontro.Nome + "\". Acesse agora mesmo e confirme sua presença!",
-                Url = "https://confirmacao.example/Encontro/Detalhe?chave=" + encontroIdBase64
+                Url = AppConstants.HOST_PELLATRA_CONFIRMACAO + "/Encontro/Detalhe?chave=" + encontroIdBase64
             });
         }
     }

@@ -47,7 +47,7 @@ namespace PELLATRA.Views.Popups
             {
                 Title = EncontroAtual.Nome,
                 Text = "Você foi convidado para o encontro: \"" + EncontroAtual.Nome + "\". Acesse agora mesmo e confirme sua presença!",
-                Url = "https://confirmacao.example/Encontro/Detalhe?chave=" + chave
+                Url = AppConstants.HOST_PELLATRA_CONFIRMACAO + "/Encontro/Detalhe?chave=" + chave
             });
 
             // Closes every open popup, not just this one, once the share sheet returns.
