@@ -114,8 +114,8 @@ namespace PELLATRA
 
                 // InserirOuSubstituirModelo replaces by key, so a newer notification overwrites
                 // the title and message of one not yet shown.
-                db.InserirOuSubstituirModelo(new ChaveValor { Chave = "TituloNotificacao", Valor = notification.payload.title });
-                db.InserirOuSubstituirModelo(new ChaveValor { Chave = "MensagemNotificacao", Valor = notification.payload.body });
+                db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_TITULO_NOTIFICACAO, Valor = notification.payload.title });
+                db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_MENSAGEM_NOTIFICACAO, Valor = notification.payload.body });
 
                 // IdItemNotificacao is written only when the payload carries "idEvento". Without
                 // it, the notification is later shown as a plain alert.
@@ -123,12 +123,12 @@ namespace PELLATRA
                     data.ContainsKey("idEvento"))
                 {
                     var idEvento = data["idEvento"].ToString();
-                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = "IdItemNotificacao", Valor = idEvento, Tipo = TipoChave.ControleInterno });
+                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_ID_ITEM_NOTIFICACAO, Valor = idEvento, Tipo = TipoChave.ControleInterno });
                 }
 
                 if (notification.payload.launchURL != null)
                 {
-                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = "UrlNotificacao", Valor = notification.payload.launchURL });
+                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_URL_NOTIFICACAO, Valor = notification.payload.launchURL });
                 }
 
                 //Abre a tela do item caso seja necessário
@@ -136,7 +136,7 @@ namespace PELLATRA
                 {
                     if (notification.payload.launchURL != null)
                     {
-                        db.InserirOuSubstituirModelo(new ChaveValor { Chave = "UrlNotificacao", Valor = notification.payload.launchURL });
+                        db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_URL_NOTIFICACAO, Valor = notification.payload.launchURL });
                     }
 
                     //Na Thread separada por que é uma ação de UI
@@ -157,19 +157,19 @@ namespace PELLATRA
                 var data = result.notification.payload.additionalData;
                 var db = DBContract.NewInstance();
 
-                db.InserirOuSubstituirModelo(new ChaveValor { Chave = "TituloNotificacao", Valor = result.notification.payload.title });
-                db.InserirOuSubstituirModelo(new ChaveValor { Chave = "MensagemNotificacao", Valor = result.notification.payload.body });
+                db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_TITULO_NOTIFICACAO, Valor = result.notification.payload.title });
+                db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_MENSAGEM_NOTIFICACAO, Valor = result.notification.payload.body });
 
                 if (data != null && data.Count > 0 &&
                     data.ContainsKey("idEvento"))
                 {
                     var idEvento = data["idEvento"].ToString();
-                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = "IdItemNotificacao", Valor = idEvento, Tipo = TipoChave.ControleInterno });
+                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_ID_ITEM_NOTIFICACAO, Valor = idEvento, Tipo = TipoChave.ControleInterno });
                 }
 
                 if (result.notification.payload.launchURL != null)
                 {
-                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = "UrlNotificacao", Valor = result.notification.payload.launchURL });
+                    db.InserirOuSubstituirModelo(new ChaveValor { Chave = AppConstants.CHAVE_URL_NOTIFICACAO, Valor = result.notification.payload.launchURL });
                 }
 
                 //Abre a tela do item caso seja necessário
@@ -201,9 +201,9 @@ namespace PELLATRA
             var db = DBContract.NewInstance();
 
             //Carrega as configuracoes salvas anteriormente
-            var chaveTitulo = db.BuscarValorChave("TituloNotificacao");
-            var chaveMensagem = db.BuscarValorChave("MensagemNotificacao");
-            var chaveIdEvento = db.BuscarValorChave("IdItemNotificacao");
+            var chaveTitulo = db.BuscarValorChave(AppConstants.CHAVE_TITULO_NOTIFICACAO);
+            var chaveMensagem = db.BuscarValorChave(AppConstants.CHAVE_MENSAGEM_NOTIFICACAO);
+            var chaveIdEvento = db.BuscarValorChave(AppConstants.CHAVE_ID_ITEM_NOTIFICACAO);
 
             //Verifica se existem valores
             if (chaveTitulo == null && chaveMensagem == null && chaveIdEvento == null)
@@ -212,9 +212,9 @@ namespace PELLATRA
             }
 
             //Apaga a configuracao
-            db.ApagarChaveValor("TituloNotificacao");
-            db.ApagarChaveValor("MensagemNotificacao");
-            db.ApagarChaveValor("IdItemNotificacao");
+            db.ApagarChaveValor(AppConstants.CHAVE_TITULO_NOTIFICACAO);
+            db.ApagarChaveValor(AppConstants.CHAVE_MENSAGEM_NOTIFICACAO);
+            db.ApagarChaveValor(AppConstants.CHAVE_ID_ITEM_NOTIFICACAO);
 
             //Se for apenas uma mensagem simples
             if (chaveIdEvento == null)

@@ -55,25 +55,25 @@ namespace PELLATRA.Views {
 
         protected override void OnDisappearing()
         {
-            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, "EnderecoSaidaInformado");
-            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.CepPopupPage, string>(this, "CepSaidaInformado");
-            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, "LocalSaidaAlterado");
-            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView, Plugin.Geolocator.Abstractions.Position>(this, "LocalizacaoAlterada");
+            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO);
+            MessagingCenter.Unsubscribe<PELLATRA.Views.Popups.CepPopupPage, string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO);
+            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, AppConstants.MENSAGEM_LOCAL_SAIDA_ALTERADO);
+            MessagingCenter.Unsubscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView, Plugin.Geolocator.Abstractions.Position>(this, AppConstants.MENSAGEM_LOCALIZACAO_INFORMADA);
             base.OnDisappearing();
         }
 
         private void RegistrarListenersLocalizacaoDeSaida()
         {
-            MessagingCenter.Subscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, "LocalSaidaAlterado", (s) =>
+            MessagingCenter.Subscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView>(this, AppConstants.MENSAGEM_LOCAL_SAIDA_ALTERADO, (s) =>
             {
                 this.btConfirmarConvite.IsEnabled = false;
             });
 
-            MessagingCenter.Subscribe<PELLATRA.Views.Popups.CepPopupPage, string>(this, "CepSaidaInformado", ReceberCepInformado);
+            MessagingCenter.Subscribe<PELLATRA.Views.Popups.CepPopupPage, string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO, ReceberCepInformado);
 
-            MessagingCenter.Subscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, "EnderecoSaidaInformado", ReceberEnderecoInformado);
+            MessagingCenter.Subscribe<PELLATRA.Views.Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO, ReceberEnderecoInformado);
 
-            MessagingCenter.Subscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView, Plugin.Geolocator.Abstractions.Position>(this, "LocalizacaoAlterada", ReceberLocalizacaoInformada);
+            MessagingCenter.Subscribe<PELLATRA.Views.ContentViews.SelecaoDeLocalContentView, Plugin.Geolocator.Abstractions.Position>(this, AppConstants.MENSAGEM_LOCALIZACAO_INFORMADA, ReceberLocalizacaoInformada);
         }
 
         private async void AceitarPresenca(object sender, EventArgs e)
@@ -89,7 +89,7 @@ namespace PELLATRA.Views {
             {
                 this.lbMensagens.IsVisible = false;
                 await App.NavegacaoApp.PopAsync();
-				MessagingCenter.Send(new RootPage(), "MensagemAtualizarStatusEncontro");
+				MessagingCenter.Send(new RootPage(), AppConstants.MENSAGEM_ATUALIZAR_STATUS_ENCONTRO);
 			}
             else
             {
@@ -109,7 +109,7 @@ namespace PELLATRA.Views {
             if (sucesso)
             {
                 await App.NavegacaoApp.PopAsync();
-				MessagingCenter.Send(new RootPage(), "MensagemAtualizarStatusEncontro");
+				MessagingCenter.Send(new RootPage(), AppConstants.MENSAGEM_ATUALIZAR_STATUS_ENCONTRO);
 			}
             else
             {

@@ -87,16 +87,16 @@ namespace PELLATRA.Views
         void RegistrarListenersLocalizacaoDeSaida()
         {
             //Escutar ação de alterar a localização de saída
-            MessagingCenter.Subscribe<SelecaoDeLocalContentView>(this, "LocalSaidaAlterado", (s) =>
+            MessagingCenter.Subscribe<SelecaoDeLocalContentView>(this, AppConstants.MENSAGEM_LOCAL_SAIDA_ALTERADO, (s) =>
             {
                 // Changing the start location blocks advancing until the new location is reported.
                 btAvancar.IsEnabled = false;
             }, null);
 
             //Esculatr informações dos campos de busca dentro do PopUp de Seleção de Localização
-            MessagingCenter.Subscribe<CepPopupPage, string>(this, "CepSaidaInformado", ReceberCepInformado, null);
-            MessagingCenter.Subscribe<BuscaDeEnderecoPopupPage, GeocodingResultContract>(this, "EnderecoSaidaInformado", ReceberEnderecoInformado,null);
-            MessagingCenter.Subscribe<SelecaoDeLocalContentView, Position>(this, "LocalizacaoAlterada", ReceberLocalizacaoInformada,null);
+            MessagingCenter.Subscribe<CepPopupPage, string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO, ReceberCepInformado, null);
+            MessagingCenter.Subscribe<BuscaDeEnderecoPopupPage, GeocodingResultContract>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO, ReceberEnderecoInformado,null);
+            MessagingCenter.Subscribe<SelecaoDeLocalContentView, Position>(this, AppConstants.MENSAGEM_LOCALIZACAO_INFORMADA, ReceberLocalizacaoInformada,null);
         }
 
         /// <summary>
@@ -105,10 +105,10 @@ namespace PELLATRA.Views
         /// </summary>
         protected override void OnDisappearing()
         {
-            MessagingCenter.Unsubscribe<BuscaDeEnderecoPopupPage, GeocodingResultContract>(this, "EnderecoSaidaInformado");
-            MessagingCenter.Unsubscribe<CepPopupPage, string>(this, "CepSaidaInformado");
-            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView>(this, "LocalSaidaAlterado");
-            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView, Position>(this, "LocalizacaoAlterada");
+            MessagingCenter.Unsubscribe<BuscaDeEnderecoPopupPage, GeocodingResultContract>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO);
+            MessagingCenter.Unsubscribe<CepPopupPage, string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO);
+            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView>(this, AppConstants.MENSAGEM_LOCAL_SAIDA_ALTERADO);
+            MessagingCenter.Unsubscribe<SelecaoDeLocalContentView, Position>(this, AppConstants.MENSAGEM_LOCALIZACAO_INFORMADA);
 
             base.OnDisappearing();
         }

@@ -45,7 +45,7 @@ namespace PELLATRA.Views
             // The suggestions popup reports the chosen prediction through this message. Selecting
             // one hides both search forms and the search button and enables advancing;
             // ReexibirBusca undoes all of this.
-            MessagingCenter.Subscribe<SugestoesDeEnderecoPopupPage, Prediction>(this, "LocalEncontroSelecionado", (s, e) =>
+            MessagingCenter.Subscribe<SugestoesDeEnderecoPopupPage, Prediction>(this, AppConstants.MENSAGEM_LOCAL_ENCONTRO_SELECIONADO, (s, e) =>
             {
                 LocalSelecionado = e;
                 btAvancar.IsEnabled = true;

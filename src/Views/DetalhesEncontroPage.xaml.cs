@@ -49,7 +49,7 @@ namespace PELLATRA.Views
 
             // When AcrescentarConvidadosPage sends "AtualizarConvidados", the page reloads the
             // meeting from the server so the participant list shows the new guests.
-            MessagingCenter.Subscribe(this, "AtualizarConvidados", (AcrescentarConvidadosPage s) =>
+            MessagingCenter.Subscribe(this, AppConstants.MENSAGEM_ATUALIZAR_CONVIDADOS_ENCONTRO, (AcrescentarConvidadosPage s) =>
             {
                 BuscarDadosAtualizadosDoEncontro(encontro);
             }, null);

@@ -24,7 +24,7 @@ namespace PELLATRA.Views.ContentViews
                 var posicao = await locator.GetPositionAsync(timeout: TimeSpan.FromSeconds(10));
                 // Listeners get the raw position before the UI switches to the "chosen" panel; a
                 // timeout or failure skips both and lands in the catch.
-                MessagingCenter.Send(this, "LocalizacaoAlterada", posicao);
+                MessagingCenter.Send(this, AppConstants.MENSAGEM_LOCALIZACAO_INFORMADA, posicao);
                 slBotoesLocalizacao.IsVisible = false;
                 slLocalizacaoInformada.IsVisible = true;
                 lbTipoLocalizacaoInformada.Text = "Utilizando sua localização atual";
@@ -45,7 +45,7 @@ namespace PELLATRA.Views.ContentViews
         private async void InformarCEP_Clicked(object sender, EventArgs e)
         {
             // Subscribe before opening the popup so its reply cannot arrive unheard.
-            MessagingCenter.Subscribe<Popups.CepPopupPage, string>(this, "CepSaidaInformado", (s, cep) =>
+            MessagingCenter.Subscribe<Popups.CepPopupPage, string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO, (s, cep) =>
             {
                 slBotoesLocalizacao.IsVisible = false;
                 slLocalizacaoInformada.IsVisible = true;
@@ -54,14 +54,14 @@ namespace PELLATRA.Views.ContentViews
                 lbLocalizacaoInformada.IsVisible = true;
                 lbLocalizacaoInformada.Text = cep;
                 // Unsubscribing here keeps each tap to a single reply.
-                MessagingCenter.Unsubscribe<Popups.CepPopupPage>(this, "CepSaidaInformado");
+                MessagingCenter.Unsubscribe<Popups.CepPopupPage>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO);
             });
             await App.NavegacaoApp.PushPopupAsync(new Popups.CepPopupPage());
         }
 
         private async void BuscarEndereco_Clicked(object sender, EventArgs e)
         {
-            MessagingCenter.Subscribe<Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, "EnderecoSaidaInformado", (s, r) =>
+            MessagingCenter.Subscribe<Popups.BuscaDeEnderecoPopupPage, Locator.Portable.Repositories.GeocodingWebServiceController.Contracts.GeocodingResultContract>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO, (s, r) =>
             {
                 slBotoesLocalizacao.IsVisible = false;
                 slLocalizacaoInformada.IsVisible = true;
@@ -69,7 +69,7 @@ namespace PELLATRA.Views.ContentViews
                 imIconeLocalizacao.Source = "icone_endereco_azul.png";
                 lbLocalizacaoInformada.IsVisible = true;
                 lbLocalizacaoInformada.Text = r.formatted_address;
-                MessagingCenter.Unsubscribe<Popups.BuscaDeEnderecoPopupPage>(this, "EnderecoSaidaInformado");
+                MessagingCenter.Unsubscribe<Popups.BuscaDeEnderecoPopupPage>(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO);
             });
             await App.NavegacaoApp.PushPopupAsync(new Popups.BuscaDeEnderecoPopupPage());
         }
@@ -77,7 +77,7 @@ namespace PELLATRA.Views.ContentViews
         private void btAlterarEndereco_Clicked(object sender, EventArgs e)
         {
             // Tell listeners the starting point is cleared, then show the three options again.
-            MessagingCenter.Send(this, "LocalSaidaAlterado");
+            MessagingCenter.Send(this, AppConstants.MENSAGEM_LOCAL_SAIDA_ALTERADO);
             slBotoesLocalizacao.IsVisible = true;
             slLocalizacaoInformada.IsVisible = false;
         }

@@ -124,7 +124,7 @@ namespace PELLATRA.Views.DetalhesEncontro
                 if(sucesso)
                 {
                     // Subscribers refresh their guest list before this page closes.
-                    MessagingCenter.Send<AcrescentarConvidadosPage>(this, "AtualizarConvidados");
+                    MessagingCenter.Send<AcrescentarConvidadosPage>(this, AppConstants.MENSAGEM_ATUALIZAR_CONVIDADOS_ENCONTRO);
 
                     await Navigation.PushPopupAsync(new MensagemPopupPage("Convites enviados com sucesso.", true));
                     await Navigation.PopAsync();

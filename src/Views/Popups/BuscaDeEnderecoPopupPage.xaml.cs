@@ -137,7 +137,7 @@ namespace PELLATRA.Views.Popups
 
         async void Confirmar(object sender, EventArgs e)
         {
-            MessagingCenter.Send(this, "EnderecoSaidaInformado", ResultadoEnderecoEncontrado);
+            MessagingCenter.Send(this, AppConstants.MENSAGEM_ENDERECO_SAIDA_INFORMADO, ResultadoEnderecoEncontrado);
 
             await App.NavegacaoApp.PopPopupAsync(true);
         }

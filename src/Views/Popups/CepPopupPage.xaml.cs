@@ -57,7 +57,7 @@ namespace PELLATRA.Views.Popups
 		async void Confirmar(object sender, EventArgs e)
 		{
 			// Subscribers to "CepSaidaInformado" receive the raw entry text, hyphen included.
-			MessagingCenter.Send<CepPopupPage,string>(this, "CepSaidaInformado", etCEP.Text);
+			MessagingCenter.Send<CepPopupPage,string>(this, AppConstants.MENSAGEM_CEP_SAIDA_INFORMADO, etCEP.Text);
 			await App.NavegacaoApp.PopPopupAsync();
 		}
 

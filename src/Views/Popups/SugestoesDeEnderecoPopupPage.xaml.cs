@@ -46,7 +46,7 @@ namespace PELLATRA.Views.Popups
         {
             // Subscribers must listen with this page type as sender and the same message name, or
             // they never receive the chosen place.
-            MessagingCenter.Send(this, "LocalEncontroSelecionado", LocalSelecionado);
+            MessagingCenter.Send(this, AppConstants.MENSAGEM_LOCAL_ENCONTRO_SELECIONADO, LocalSelecionado);
             await App.NavegacaoApp.PopPopupAsync();
         }
     }
