@@ -53,7 +53,7 @@ namespace PELLATRA.Views
             if (!this.ValidarInformacoes())
                 return;
 
-            // The loading popup is closed on line 54 whether the post succeeds or returns null.
+            // The loading popup is closed below whether the post succeeds or returns null.
             await App.NavegacaoApp.PushPopupAsync(new LoadingPopupPage(), true);
 
             Encontro encontroAtualizado = await WebServices.PostEstabelecimentosVotacaoEncontro(this.EncontroAtual.ID, this.EncontroAtual.DataLimiteRespostaConvidado, this.EstabelecimentosSelecionados);
