@@ -25,7 +25,6 @@ namespace PELLATRA.Views
             InitializeComponent();
             btLogar.Clicked += BtLogar_Clicked;
 
-            var botaoFacebook = new CustomControls.FacebookLoginButton();
             var tokenUsuario = DependencyService.Get<IFacebookLoginServices>().ObterTokenAcesso();
 
             if (!string.IsNullOrWhiteSpace(tokenUsuario))
